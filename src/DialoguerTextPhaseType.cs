@@ -1,0 +1,7 @@
+/// <summary>
+/// Separates plain text phases from branched ones.
+/// </summary>
+public enum DialoguerTextPhaseType {
+    Text,
+    BranchedText
+}
