@@ -21,6 +21,7 @@ public class ConcealementObject : ClickableObject, IClickable
 	{		
 		interactionManager = InteractionManager.FindInteractionManager();
 		protagonist = InteractionManager.FindProtagonist();		
+		dialogueRepository = InteractionManager.FindDialogueRepository();
 		// Every load starts concealed.
 		ObjectConcealed = true;
 	}
@@ -40,13 +41,9 @@ public class ConcealementObject : ClickableObject, IClickable
 				ObjectConcealed = false;
 			}						
 		}
-		else if (concealedObject != null)
-		{
-			dialogueRepository.StartConversation(leftClickTextBefore, gameObject);			
-		}
 		else
 		{
-			// The after text plays only when no concealed object is assigned.
+			// Once the concealed object is revealed, the after text plays.
 			dialogueRepository.StartConversation(leftClickTextAfter, gameObject);			
 		}
 		

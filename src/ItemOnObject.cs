@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// This script creates a simple floating item on the scene
 /// </summary>
-public class ItemOnObject : MonoBehaviour, IEventSystemHandler, IPointerEnterHandler, IPointerExitHandler , IPointerUpHandler 
+public class ItemOnObject : MonoBehaviour, IEventSystemHandler, IPointerEnterHandler, IPointerExitHandler , IPointerUpHandler, IBeginDragHandler 
 {
     /// <summary>
     /// Screen pixels from the bottom edge. Drops released at or below this height produce no
@@ -54,6 +54,33 @@ public class ItemOnObject : MonoBehaviour, IEventSystemHandler, IPointerEnterHan
         {
             uiText.text = item.itemName;
             Highlighted(transform, true);
+        }
+    }
+
+    /// <summary>
+    /// Pressing on the item with the left button and moving picks it up to be dropped on something.
+    /// </summary>
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (eventData.button == PointerEventData.InputButton.Left)
+        {
+            itemSelected = true;
+            interactionManager.SetSelectedInventoryItem(this);
+            interactionManager.IsItemDragged = true;
+        }
+    }
+
+    /// <summary>
+    /// The drag ends after the release frame, once ClickableObject, ProtagonistController and
+    /// OnPointerUp have seen it; the selection stays for the hero to apply.
+    /// </summary>
+    private void LateUpdate()
+    {
+        if (itemSelected && Input.GetMouseButtonUp(0))
+        {
+            itemSelected = false;
+            interactionManager.IsItemDragged = false;
+            Highlighted(transform, false);
         }
     }
 

@@ -1,0 +1,53 @@
+// Stand-in for the Unity engine (not Unity's code): the UI components and event system interfaces that
+// the game's scripts use; EngineHost sends the pointer events.
+namespace UnityEngine
+{
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class Text : MonoBehaviour
+	{
+		public string text { get; set; } = string.Empty;
+	}
+
+	public class Image : MonoBehaviour
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+
+	public class PointerEventData
+	{
+		public enum InputButton { Left, Right, Middle }
+
+		public InputButton button;
+		public Vector2 position;
+	}
+}
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+}

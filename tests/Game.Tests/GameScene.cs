@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine stand-in keeps one scene per process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The example's scene, with what a test adds to it, started as the player starts it: the first click
+/// (on the hero, so that he stays) dismisses the splash screen.
+/// </summary>
+static class GameScene
+{
+	public static void Start(Action addToScene = null, bool dismissSplash = true)
+	{
+		EngineHost.Reset();
+		Dialoguer.IsDialogueLineSkipped = false;
+		InteractionManager.IsProtagonistIsDraggedOn = false;
+		EngineHost.AddScene(PubScene.Name, () =>
+		{
+			PubScene.Build();
+			if (addToScene != null) addToScene();
+		});
+		SceneManager.LoadScene(0);
+		Player.Frame();
+		Player.Frame();
+		if (dismissSplash)
+		{
+			Player.Click(At("Player"));
+			Player.Wait(0.1f);
+		}
+	}
+
+	public static T Get<T>(string objectName) { return GameObject.Find(objectName).GetComponent<T>(); }
+
+	public static Vector2 At(string objectName) { return Player.ScreenPosition(objectName); }
+
+	public static ProtagonistController Hero { get { return InteractionManager.FindProtagonist(); } }
+
+	public static InteractionManager Manager { get { return InteractionManager.FindInteractionManager(); } }
+
+	public static Inventory Inventory { get { return InteractionManager.FindInventory(); } }
+
+	public static bool Shows(string text) { return Player.Labels().Contains(text); }
+
+	/// <summary>A world object with a blank sprite and a collider of that size.</summary>
+	public static GameObject Add(string name, float x, float y, float size, params Type[] components)
+	{
+		var gameObject = new GameObject(name, components);
+		gameObject.transform.position = new Vector3(x, y, 0f);
+		gameObject.AddComponent<SpriteRenderer>().size = new Vector2(size, size);
+		gameObject.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
+		return gameObject;
+	}
+
+	/// <summary>Runs frames until the condition holds, for at most the given seconds.</summary>
+	public static bool WaitFor(Func<bool> condition, float seconds = 10f)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += Player.FrameLength) Player.Frame();
+		return condition();
+	}
+}
