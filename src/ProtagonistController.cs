@@ -233,9 +233,10 @@ public class ProtagonistController : MonoBehaviour {
 								}
 								transform.position = nextPosition;
 							}
-							// Exact equality works because MoveTowards returns the target itself
-							// once it is within one step.
+							// Vector3 equality allows a tiny gap that a last step can leave, so the
+							// hero is set exactly on the target, where IsUserPositioned looks for him.
 							if(targetPosition == transform.position) {
+								transform.position = targetPosition;
 								isMoving = false;
 								setAnimationState(0);
 								StepLeft(0.7f);

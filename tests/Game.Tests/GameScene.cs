@@ -55,6 +55,25 @@ static class GameScene
 		return gameObject;
 	}
 
+	/// <summary>
+	/// Clicks on the floor at that x, pointing again at the release since the camera may have moved,
+	/// and waits until the hero stands there.
+	/// </summary>
+	public static bool WalkTo(float x)
+	{
+		for (int frame = 0; frame < 3; frame++)
+		{
+			// The hero maps a click onto the plane where the camera stood when he started.
+			var camera = InteractionManager.ActiveCamera;
+			var at = camera.WorldToScreenPoint(new Vector3(x, Hero.transform.position.y, camera.transform.position.z + 5.5f));
+			EngineHost.MoveMouse(at.x, at.y);
+			if (frame == 1) EngineHost.PressMouse(0);
+			if (frame == 2) EngineHost.ReleaseMouse(0);
+			Player.Frame();
+		}
+		return WaitFor(() => Mathf.Abs(Hero.transform.position.x - x) < 0.01f && Hero.GetComponent<Animator>().GetInteger("state") == 0);
+	}
+
 	/// <summary>Runs frames until the condition holds, for at most the given seconds.</summary>
 	public static bool WaitFor(Func<bool> condition, float seconds = 10f)
 	{
