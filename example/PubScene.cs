@@ -5,8 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The host's one scene, built in code from the game's own classes as the editor would have laid it out:
 /// the managers that the scripts find by tag, the hero, the hub, and a few interactive objects (a poster
-/// to look at, a coin to pick up, the bartender with his tip jar and drinks). Art is a blank placeholder:
-/// a sprite is only its size.
+/// to look at, a coin to pick up, the bartender with his tip jar and drinks), standing a little in front
+/// of the hero so that he does not hide them. Art is a blank placeholder: a sprite is only its size.
 /// </summary>
 public static class PubScene
 {
@@ -41,19 +41,19 @@ public static class PubScene
 		((RectTransform)guiText.transform).sizeDelta = new Vector2(0f, 0f);
 		Create("SplashScreen", "SplashScreen", 0f, 0f);
 
-		var poster = Create("Poster", "Untagged", -3f, 0.5f, typeof(ObservableObject), typeof(MouseOverEffect)).GetComponent<ObservableObject>();
+		var poster = Create("Poster", "Untagged", -3f, 0.5f, InFront, typeof(ObservableObject), typeof(MouseOverEffect)).GetComponent<ObservableObject>();
 		Sprite(poster.gameObject, 1f, 1.2f);
 		poster.leftClickText = "A band nobody remembers. Great hair, though.";
 		poster.rightClickText = "A faded poster.";
 		poster.GetComponent<MouseOverEffect>().text = "poster";
 
-		var coin = Create("Coin", "Untagged", 2f, -0.8f, typeof(PickableObject), typeof(MouseOverEffect)).GetComponent<PickableObject>();
+		var coin = Create("Coin", "Untagged", 2f, -0.8f, InFront, typeof(PickableObject), typeof(MouseOverEffect)).GetComponent<PickableObject>();
 		Sprite(coin.gameObject, 0.3f, 0.3f);
 		coin.itemID = Items.Coin;
 		coin.rightClickText = "Somebody dropped a coin.";
 		coin.GetComponent<MouseOverEffect>().text = "coin";
 
-		var bartender = Create("Bartender", "Untagged", 5f, 0f, typeof(TalkableObject), typeof(BartenderObject), typeof(Animator), typeof(AudioSource), typeof(MouseOverEffect));
+		var bartender = Create("Bartender", "Untagged", 5f, 0f, InFront, typeof(TalkableObject), typeof(BartenderObject), typeof(Animator), typeof(AudioSource), typeof(MouseOverEffect));
 		Sprite(bartender, 1f, 2f);
 		var talkable = bartender.GetComponent<TalkableObject>();
 		talkable.dialogueName = "Bartender";
@@ -61,7 +61,7 @@ public static class PubScene
 		bartender.GetComponent<MouseOverEffect>().text = "bartender";
 		bartender.GetComponent<Animator>().Play("BartenderIdle");
 
-		var jar = Create("TipJar", "Untagged", 4.2f, -0.4f, typeof(TipJarPickableObject), typeof(MouseOverEffect)).GetComponent<TipJarPickableObject>();
+		var jar = Create("TipJar", "Untagged", 4.2f, -0.4f, InFront, typeof(TipJarPickableObject), typeof(MouseOverEffect)).GetComponent<TipJarPickableObject>();
 		Sprite(jar.gameObject, 0.4f, 0.5f);
 		jar.bartender = bartender.GetComponent<BartenderObject>();
 		jar.dialogueReceiveItem = "TipJarReceive";
@@ -74,10 +74,17 @@ public static class PubScene
 		barman.bottleCap = Prop("BottleCap", 4.8f, Items.BottleCap);
 	}
 
+	const float InFront = -0.1f;
+
 	static GameObject Create(string name, string tag, float x, float y, params Type[] components)
 	{
+		return Create(name, tag, x, y, 0f, components);
+	}
+
+	static GameObject Create(string name, string tag, float x, float y, float z, params Type[] components)
+	{
 		var gameObject = new GameObject(name, components) { tag = tag };
-		gameObject.transform.position = new Vector3(x, y, 0f);
+		gameObject.transform.position = new Vector3(x, y, z);
 		return gameObject;
 	}
 
@@ -90,7 +97,7 @@ public static class PubScene
 
 	static PickableObject Prop(string name, float x, int itemID)
 	{
-		var prop = Create(name, "Untagged", x, -0.4f, typeof(PickableObject), typeof(Animator));
+		var prop = Create(name, "Untagged", x, -0.4f, InFront, typeof(PickableObject), typeof(Animator));
 		Sprite(prop, 0.3f, 0.4f);
 		prop.GetComponent<PickableObject>().itemID = itemID;
 		return prop.GetComponent<PickableObject>();

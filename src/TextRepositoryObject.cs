@@ -170,8 +170,8 @@ public class TextRepositoryObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A line lasts its duration, or until a click ends it early; the click is then not taken as a walk.
-	/// The dialogue then moves on, or the conversation ends.
+	/// A line lasts its duration, or until a click ends it early. The dialogue then moves on, or the
+	/// conversation ends.
 	/// </summary>
 	private void Update()
 	{
@@ -192,13 +192,9 @@ public class TextRepositoryObject : MonoBehaviour
 			return;
 		}
 
-		if (isSkipped)
+		if (isSkipped && isProtagonistLine)
 		{
-			Dialoguer.IsDialogueLineSkipped = true;
-			if (isProtagonistLine)
-			{
-				protagonist.ShowThoughts(string.Empty, 0f);
-			}
+			protagonist.ShowThoughts(string.Empty, 0f);
 		}
 		lineText = null;
 		var phase = waitingPhase;
@@ -210,6 +206,19 @@ public class TextRepositoryObject : MonoBehaviour
 		else
 		{
 			EndConversation();
+		}
+		MarkClickAsSkip(isSkipped);
+	}
+
+	/// <summary>
+	/// A click that ended a line is not a walk: ProtagonistController skips its release, when it sees it,
+	/// that is when interaction is allowed by then.
+	/// </summary>
+	private void MarkClickAsSkip(bool isSkipped)
+	{
+		if (isSkipped)
+		{
+			Dialoguer.IsDialogueLineSkipped = interactionManager.InteractionAllowed;
 		}
 	}
 
@@ -226,11 +235,11 @@ public class TextRepositoryObject : MonoBehaviour
 		{
 			if (ChoiceRect(i, choices.Count).Contains(mouse))
 			{
-				Dialoguer.IsDialogueLineSkipped = true;
 				var chosenMenu = menu;
 				menu = null;
 				waitingPhase = null;
 				chosenMenu.Choose(choices[i]);
+				MarkClickAsSkip(true);
 				return;
 			}
 		}

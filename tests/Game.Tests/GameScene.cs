@@ -45,11 +45,11 @@ static class GameScene
 
 	public static bool Shows(string text) { return Player.Labels().Contains(text); }
 
-	/// <summary>A world object with a blank sprite and a collider of that size.</summary>
+	/// <summary>A world object with a blank sprite and a collider of that size, a little in front of the hero.</summary>
 	public static GameObject Add(string name, float x, float y, float size, params Type[] components)
 	{
 		var gameObject = new GameObject(name, components);
-		gameObject.transform.position = new Vector3(x, y, 0f);
+		gameObject.transform.position = new Vector3(x, y, -0.1f);
 		gameObject.AddComponent<SpriteRenderer>().size = new Vector2(size, size);
 		gameObject.AddComponent<BoxCollider2D>().size = new Vector2(size, size);
 		return gameObject;
