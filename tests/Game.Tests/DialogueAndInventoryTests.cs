@@ -39,7 +39,10 @@ public class DialogueAndInventoryTests
 
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Enjoy.")));
 		Assert.True(GameScene.Get<SpriteRenderer>("ColumnaLibre").enabled);
-		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+		Player.Click(new Vector2(300f, 600f));
+		Player.Wait(0.5f);
+		Assert.True(GameScene.Manager.InteractionAllowed);
+		Assert.Equal(5f, hero.transform.position.x);
 	}
 
 	[Fact]
