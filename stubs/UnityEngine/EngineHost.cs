@@ -337,7 +337,7 @@ namespace UnityEngine
 			pointerOver = over;
 			for (int button = 0; button < 3; button++)
 			{
-				var data = new PointerEventData { button = (PointerEventData.InputButton)button, position = Input.mouse };
+				var data = new PointerEventData { button = (PointerEventData.InputButton)button };
 				if (Input.GetMouseButtonDown(button))
 				{
 					pressed[button] = Handler<IPointerDownHandler>(over) ?? Handler<IPointerUpHandler>(over);

@@ -71,8 +71,6 @@ namespace UnityEngine
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
-		public GameObject() : this("New Game Object") { }
-
 		/// <summary>A RectTransform among the types makes this a UI object, as in Unity.</summary>
 		public GameObject(string name, params Type[] components)
 		{
@@ -164,13 +162,9 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -191,8 +185,6 @@ namespace UnityEngine
 			var routine = (IEnumerator)method.Invoke(this, method.GetParameters().Select(p => p.DefaultValue).ToArray());
 			return Run(new Coroutine(methodName, routine));
 		}
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return Run(new Coroutine(null, routine)); }
 
 		public void StopCoroutine(string methodName) { coroutines.RemoveAll(c => c.methodName == methodName); }
 
@@ -234,9 +226,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
@@ -248,7 +238,7 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
 
-		public Vector3 localPosition { get; set; }
+		internal Vector3 localPosition { get; set; }
 		public Quaternion rotation { get; set; } = Quaternion.identity;
 
 		/// <summary>Rotation and scale stay identity in the stand-in, so a child sits at its parent's position plus its own.</summary>

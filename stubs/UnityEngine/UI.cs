@@ -43,7 +43,6 @@ namespace UnityEngine.EventSystems
 		public enum InputButton { Left, Right, Middle }
 
 		public InputButton button;
-		public Vector2 position;
 	}
 }
 
