@@ -70,7 +70,7 @@ public class TextRepositoryObject : MonoBehaviour
 			: name == DialogueHelper.NegativeActionLinesDialogue ? DialogueHelper.GetNegativeActionLine() : name;
 		textItem = textItem ?? new TextItem();
 		BlockInteraction(textItem.blocksInteraction);
-		ShowLine(line, talker == null || isProtagonistRemark, textItem.duration);
+		ShowLine(line, isProtagonistRemark, textItem.duration);
 	}
 
 	/// <summary>
@@ -111,6 +111,9 @@ public class TextRepositoryObject : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Without a talker the protagonist says every line.
+	/// </summary>
 	private void ShowLine(string text, bool byProtagonist, float duration)
 	{
 		lineText = text;
