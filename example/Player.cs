@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Player
 {
 	public const float FrameLength = 1f / 60f;
-	static readonly string[] heroClips = { "ProtagonistIdleBreathLeft", "ProtagonistWalkingLeft", "ProtagonistWalkingRight" };
+	static readonly int[] rightStates = { Animator.StringToHash("ProtagonistIdleBreathRight"), Animator.StringToHash("ProtagonistWalkingRight") };
 
 	public static void Frame()
 	{
@@ -17,8 +17,28 @@ public static class Player
 		var animator = hero == null ? null : hero.GetComponent<Animator>();
 		if (animator != null)
 		{
-			animator.Play(heroClips[animator.GetInteger("state")]);
+			PlayHero(animator);
 		}
+	}
+
+	/// <summary>
+	/// The hero's controller: state 1 walks left and 2 right; at rest (0) he idles on the side he last
+	/// walked or was flipped to, and the flip trigger switches that side and is consumed.
+	/// </summary>
+	static void PlayHero(Animator animator)
+	{
+		bool right = rightStates.Contains(animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+		if (animator.GetBool("flip"))
+		{
+			right = !right;
+			animator.ResetTrigger("flip");
+		}
+		int state = animator.GetInteger("state");
+		if (state != 0)
+		{
+			right = state == 2;
+		}
+		animator.Play((state == 0 ? "ProtagonistIdleBreath" : "ProtagonistWalking") + (right ? "Right" : "Left"));
 	}
 
 	public static void Wait(float seconds)

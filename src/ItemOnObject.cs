@@ -58,11 +58,12 @@ public class ItemOnObject : MonoBehaviour, IEventSystemHandler, IPointerEnterHan
     }
 
     /// <summary>
-    /// Pressing on the item with the left button and moving picks it up to be dropped on something.
+    /// Pressing on the item with the left button and moving picks it up to be dropped on something,
+    /// while interaction is allowed.
     /// </summary>
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (eventData.button == PointerEventData.InputButton.Left)
+        if (eventData.button == PointerEventData.InputButton.Left && interactionManager.InteractionAllowed)
         {
             itemSelected = true;
             interactionManager.SetSelectedInventoryItem(this);

@@ -37,6 +37,7 @@ public class MouseOverEffect : MonoBehaviour {
 	/// </summary>
 	private void OnMouseEnter () {
 		if (interactionManager.InteractionAllowed) {
+			StopCoroutine("mouseOUT");
 			StartCoroutine("mouseIN");
 			uiText.text = text;
 		} else {
@@ -56,6 +57,7 @@ public class MouseOverEffect : MonoBehaviour {
 		if (interactionManager.InteractionAllowed) {
 			uiText.text = text;
 			if (mouseEntered) {
+				StopCoroutine("mouseOUT");
 				StartCoroutine("mouseIN");
 				mouseEntered = false;
 			}

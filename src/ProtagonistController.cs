@@ -32,7 +32,6 @@ public class ProtagonistController : MonoBehaviour {
 	//movement handling
 	private Vector3 targetPosition;
 	private ObjectInArea objectInAreaScript;
-	private float cameraDistance;
 	private Vector3 nextPosition;
 	private Vector2 movementDirection;
 	private bool isMoving;
@@ -61,9 +60,6 @@ public class ProtagonistController : MonoBehaviour {
 		movementDirection.x = 0;
 		movementDirection.y = 0;
 		targetPosition = transform.position;
-		// Captured once. setTargetPosition uses it as the depth, so a camera at z -10 maps clicks
-		// onto the z 0 plane.
-		cameraDistance = Mathf.Abs (InteractionManager.ActiveCamera.transform.position.z);
 		anim = GetComponent<Animator> ();
 		interactionManager = InteractionManager.FindInteractionManager ();
 		textRepository = InteractionManager.FindDialogueRepository();
@@ -319,9 +315,11 @@ public class ProtagonistController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only x comes from the click. y and z stay the hero's own.
+	/// Only x comes from the click, mapped onto the hero's plane as the camera stands now. y and z stay
+	/// the hero's own.
 	/// </summary>
 	public Vector3 setTargetPosition(Vector3 clickPosition) {
+		float cameraDistance = transform.position.z - InteractionManager.ActiveCamera.transform.position.z;
 		Vector3 newTargetPosition = InteractionManager.ActiveCamera.ScreenToWorldPoint (new Vector3 (clickPosition.x, clickPosition.y, cameraDistance));
 		Vector3 result = new Vector3 (newTargetPosition.x, transform.position.y, transform.position.z);
 		return result;

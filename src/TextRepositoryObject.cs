@@ -57,7 +57,7 @@ public class TextRepositoryObject : MonoBehaviour
 			return;
 		}
 
-		EndConversation();
+		StopConversation();
 		this.talker = talker;
 		messageTarget = target ?? (talker != null ? talker.gameObject : null);
 		if (Dialoguer.StartDialogue(name, OnDialoguePhase, OnDialogueMessage, EndConversation))
@@ -144,24 +144,51 @@ public class TextRepositoryObject : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Every message carries its value, null where the script gives none. A receiver that turns
+	/// interaction off keeps it off past the dialogue's end.
+	/// </summary>
 	private void OnDialogueMessage(string methodName, string value)
 	{
 		if (messageTarget == null)
 		{
 			Debug.LogWarningFormat("Message {0} has no object to go to.", methodName);
+			return;
 		}
-		else if (string.IsNullOrEmpty(value))
+		bool wasAllowed = interactionManager.InteractionAllowed;
+		interactionManager.InteractionAllowed = true;
+		messageTarget.SendMessage(methodName, string.IsNullOrEmpty(value) ? null : value);
+		if (interactionManager.InteractionAllowed)
 		{
-			messageTarget.SendMessage(methodName);
+			interactionManager.InteractionAllowed = wasAllowed;
 		}
 		else
 		{
-			messageTarget.SendMessage(methodName, value);
+			isBlockingInteraction = false;
 		}
 	}
 
+	/// <summary>
+	/// A conversation's end lets the talker's zoom go.
+	/// </summary>
 	private void EndConversation()
 	{
+		StopConversation();
+		if (talker != null)
+		{
+			talker.ResetZoom(false);
+		}
+	}
+
+	/// <summary>
+	/// Ends the conversation, the protagonist's unfinished line with it.
+	/// </summary>
+	private void StopConversation()
+	{
+		if (lineText != null && isProtagonistLine)
+		{
+			protagonist.ShowThoughts(string.Empty, 0f);
+		}
 		lineText = null;
 		menu = null;
 		waitingPhase = null;
@@ -214,14 +241,22 @@ public class TextRepositoryObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A click that ended a line is not a walk: ProtagonistController skips its release, when it sees it,
-	/// that is when interaction is allowed by then.
+	/// A click that ended a line is not a walk: ProtagonistController skips its release. The mark lasts
+	/// until that release has been seen (see LateUpdate).
 	/// </summary>
 	private void MarkClickAsSkip(bool isSkipped)
 	{
 		if (isSkipped)
 		{
-			Dialoguer.IsDialogueLineSkipped = interactionManager.InteractionAllowed;
+			Dialoguer.IsDialogueLineSkipped = true;
+		}
+	}
+
+	private void LateUpdate()
+	{
+		if (Input.GetMouseButtonUp(0))
+		{
+			Dialoguer.IsDialogueLineSkipped = false;
 		}
 	}
 

@@ -114,9 +114,10 @@ public class VendingMachineObject : ClickableObject, IClickable, IReceivable {
     }
 
     /// <summary>
-    /// After Working is set, Update polls the animator from the next frame.
+    /// Takes the coin. After Working is set, Update polls the animator from the next frame.
     /// </summary>
     public void Engage() {
+        inventory.RemoveItem(Items.Coin);
         TriggerZoom(false);
         pressAudio.Play();
         anim.SetInteger(state, 1);

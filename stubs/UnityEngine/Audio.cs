@@ -9,7 +9,9 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
+		float sourceVolume = 1f;
+
+		public float volume { get { return sourceVolume; } set { sourceVolume = Mathf.Clamp01(value); } }
 		public bool isPlaying { get; private set; }
 
 		/// <summary>Stand-in only: every clip played, with its volume scale (Play gives the source's own clip at 1).</summary>

@@ -23,6 +23,7 @@ namespace UnityEngine
 		static Collider2D mouseOver;
 		static GameObject pointerOver;
 		static readonly GameObject[] pressed = new GameObject[3];
+		static readonly GameObject[] pressedForClick = new GameObject[3];
 		static readonly Vector3[] pressPosition = new Vector3[3];
 		static readonly bool[] dragging = new bool[3];
 
@@ -46,6 +47,7 @@ namespace UnityEngine
 			mouseOver = null;
 			pointerOver = null;
 			Array.Clear(pressed, 0, 3);
+			Array.Clear(pressedForClick, 0, 3);
 			Array.Clear(dragging, 0, 3);
 			SceneManager.active = new Scene { name = string.Empty, buildIndex = -1 };
 		}
@@ -122,6 +124,7 @@ namespace UnityEngine
 			var index = scenes.FindIndex(s => s.name == sceneToLoad);
 			SceneManager.active = new Scene { name = sceneToLoad, buildIndex = index };
 			sceneToLoad = null;
+			begun = false;
 			if (index >= 0 && scenes[index].build != null) scenes[index].build();
 			Begin();
 		}
@@ -159,11 +162,12 @@ namespace UnityEngine
 				.Where(b => !enabledOnly || b.enabled).ToList();
 		}
 
+		/// <summary>To the behaviours that have had their Start: Unity runs Start before a component's first Update.</summary>
 		static void Broadcast(string message)
 		{
 			foreach (var behaviour in Behaviours(true))
 			{
-				if (!behaviour.isDestroyed && behaviour.isActiveAndEnabled) Invoke(behaviour, message);
+				if (behaviour.started && !behaviour.isDestroyed && behaviour.isActiveAndEnabled) Invoke(behaviour, message);
 			}
 		}
 
@@ -174,7 +178,8 @@ namespace UnityEngine
 
 		/// <summary>
 		/// The method of that name on the type or its bases, private ones too, the most derived first;
-		/// of several overloads, the one that takes the number of arguments given.
+		/// of several overloads, the one that takes the number of arguments given. As in Unity, a value
+		/// may go to a method that takes none, but a method that takes one is not called without it.
 		/// </summary>
 		internal static MethodInfo FindMessage(Type type, string name, int argumentCount)
 		{
@@ -184,7 +189,7 @@ namespace UnityEngine
 				for (var t = type; t != null && method == null; t = t.BaseType)
 				{
 					var candidates = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(m => m.Name == name && m.GetParameters().Length <= Math.Max(argumentCount, 1)).ToList();
+						.Where(m => m.Name == name && m.GetParameters().Length <= argumentCount).ToList();
 					method = candidates.FirstOrDefault(m => m.GetParameters().Length == argumentCount) ?? candidates.FirstOrDefault();
 				}
 				messages[(type, name, argumentCount)] = method;
@@ -200,8 +205,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			var parameters = method.GetParameters();
-			var values = parameters.Select((p, i) => i < args.Length ? args[i] : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
+			var values = args.Take(method.GetParameters().Length).ToArray();
 			try
 			{
 				method.Invoke(behaviour, values);
@@ -341,6 +345,7 @@ namespace UnityEngine
 				if (Input.GetMouseButtonDown(button))
 				{
 					pressed[button] = Handler<IPointerDownHandler>(over) ?? Handler<IPointerUpHandler>(over);
+					pressedForClick[button] = Handler<IPointerClickHandler>(over);
 					pressPosition[button] = Input.mouse;
 					Execute<IPointerDownHandler>(pressed[button], h => h.OnPointerDown(data));
 				}
@@ -352,6 +357,7 @@ namespace UnityEngine
 				if (Input.GetMouseButtonUp(button))
 				{
 					Execute<IPointerUpHandler>(pressed[button], h => h.OnPointerUp(data));
+					if (Handler<IPointerClickHandler>(over) == pressedForClick[button]) Execute<IPointerClickHandler>(pressedForClick[button], h => h.OnPointerClick(data));
 					pressed[button] = null;
 					dragging[button] = false;
 				}

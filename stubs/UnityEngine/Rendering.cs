@@ -134,6 +134,8 @@ namespace UnityEngine
 		public int GetInteger(string name) { int value; integers.TryGetValue(StringToHash(name), out value); return value; }
 		public void SetTrigger(int id) { triggers.Add(id); }
 
+		public void ResetTrigger(string name) { triggers.Remove(StringToHash(name)); }
+
 		/// <summary>A trigger reads as a set bool, as in Unity.</summary>
 		public bool GetBool(string name) { return triggers.Contains(StringToHash(name)); }
 

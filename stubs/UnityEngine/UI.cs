@@ -22,6 +22,17 @@ namespace UnityEngine.UI
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 	}
+
+	/// <summary>A click, a left press and release on the button, calls onClick's listeners.</summary>
+	public class Button : MonoBehaviour, EventSystems.IPointerClickHandler
+	{
+		public Events.UnityEvent onClick { get; } = new Events.UnityEvent();
+
+		public void OnPointerClick(EventSystems.PointerEventData eventData)
+		{
+			if (eventData.button == EventSystems.PointerEventData.InputButton.Left) onClick.Invoke();
+		}
+	}
 }
 
 namespace UnityEngine.EventSystems
@@ -38,6 +49,8 @@ namespace UnityEngine.EventSystems
 
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
 	public class PointerEventData
 	{
 		public enum InputButton { Left, Right, Middle }
@@ -49,4 +62,13 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
+
+	public class UnityEvent
+	{
+		UnityAction listeners;
+
+		public void AddListener(UnityAction call) { listeners += call; }
+
+		public void Invoke() { if (listeners != null) listeners(); }
+	}
 }

@@ -63,9 +63,7 @@ static class GameScene
 	{
 		for (int frame = 0; frame < 3; frame++)
 		{
-			// The hero maps a click onto the plane where the camera stood when he started.
-			var camera = InteractionManager.ActiveCamera;
-			var at = camera.WorldToScreenPoint(new Vector3(x, Hero.transform.position.y, camera.transform.position.z + 5.5f));
+			var at = InteractionManager.ActiveCamera.WorldToScreenPoint(new Vector3(x, Hero.transform.position.y, Hero.transform.position.z));
 			EngineHost.MoveMouse(at.x, at.y);
 			if (frame == 1) EngineHost.PressMouse(0);
 			if (frame == 2) EngineHost.ReleaseMouse(0);
