@@ -1,14 +1,37 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The player's hands on the host: clicks, drags and keys fed to the engine stand-in as frames go by, and
-/// the hero's animator controller, which turns his state parameter into the walk or idle clip.
+/// the animator controllers that the editor would give the scene: the hero's, which turns his state
+/// parameter into the walk or idle clip, and the bartender's and the press's clips in their order.
 /// </summary>
 public static class Player
 {
 	public const float FrameLength = 1f / 60f;
 	static readonly int[] rightStates = { Animator.StringToHash("ProtagonistIdleBreathRight"), Animator.StringToHash("ProtagonistWalkingRight") };
+
+	/// <summary>
+	/// From a clip, while the state parameter has that value (any value: -1), to the next clip once the
+	/// first has played that long. The bartender stays down in the cellar for his distraction's length.
+	/// </summary>
+	static readonly (string from, int state, string to, float seconds)[] clips =
+	{
+		("BartenderIdle", 3, "BartenderDiving", 0f),
+		("BartenderDiving", -1, "BartenderDown", 1f),
+		("BartenderDown", 0, "BartenderRising", 0f),
+		("BartenderDown", 3, "BartenderRising", 17f),
+		("BartenderRising", -1, "BartenderIdle", 1f),
+		("BartenderIdle", 4, "BartenderOpeningCoalaCola", 0f),
+		("BartenderOpeningCoalaCola", -1, "BartenderPreparingColumnaLibre", 1f),
+		("BartenderPreparingColumnaLibre", -1, "BartenderServingColumnaLibre", 2f),
+		("BartenderServingColumnaLibre", -1, "BartenderIdle", 1f),
+		("PressIdle", 1, "PressWorking", 0f),
+		("PressWorking", -1, "PressAfter", 2f),
+		("PressAfter", 0, "PressIdle", 0f),
+	};
+	static readonly Dictionary<string, (Animator animator, int clip, float since)> playing = new Dictionary<string, (Animator, int, float)>();
 
 	public static void Frame()
 	{
@@ -18,6 +41,32 @@ public static class Player
 		if (animator != null)
 		{
 			PlayHero(animator);
+		}
+		foreach (var name in new[] { "Bartender", "Press" })
+		{
+			var gameObject = GameObject.Find(name);
+			if (gameObject != null)
+			{
+				PlayClips(name, gameObject.GetComponent<Animator>());
+			}
+		}
+	}
+
+	static void PlayClips(string name, Animator animator)
+	{
+		int clip = animator.GetCurrentAnimatorStateInfo(0).shortNameHash;
+		(Animator animator, int clip, float since) current;
+		if (!playing.TryGetValue(name, out current) || !ReferenceEquals(current.animator, animator) || current.clip != clip)
+		{
+			playing[name] = current = (animator, clip, Time.time);
+		}
+		foreach (var next in clips)
+		{
+			if (Animator.StringToHash(next.from) == clip && (next.state < 0 || next.state == animator.GetInteger("state")) && Time.time - current.since >= next.seconds)
+			{
+				animator.Play(next.to);
+				return;
+			}
 		}
 	}
 

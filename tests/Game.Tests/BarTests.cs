@@ -6,6 +6,8 @@ public class BarTests
 {
 	static bool Played(string source, string clip) { return GameScene.Get<AudioSource>(source).played.Any(p => p.clip != null && p.clip.name == clip); }
 
+	const string Cellar = "Anything good down in the cellar?";
+
 	[Fact]
 	public void TheDistractedBartenderRisesToTheCaseThatHeFindsAndTakesTheJarBack()
 	{
@@ -13,8 +15,9 @@ public class BarTests
 		var bartender = GameObject.Find("Bartender");
 		var barman = bartender.GetComponent<BartenderObject>();
 		var animator = bartender.GetComponent<Animator>();
+		var inventory = GameScene.Inventory;
 
-		bartender.SendMessage("DistractBartender", "Rum");
+		GameScene.Choose("Bartender", Cellar, 150f);
 		Assert.True(Dialoguer.GetGlobalBoolean(Variables.BartenderDistracted));
 		Assert.Equal(3, animator.GetInteger("state"));
 		animator.Play("BartenderRising");
@@ -25,17 +28,17 @@ public class BarTests
 		Player.Wait(3.1f);
 		Assert.Equal(0, Dialoguer.GetGlobalFloat(Variables.BartenderRisingCase));
 
-		bartender.SendMessage("DistractBartender", "Rum");
-		animator.Play("BartenderDown");
+		GameScene.Choose("Bartender", Cellar, 150f);
 		Player.Click(GameScene.At("TipJar"));
-		Assert.True(GameScene.WaitFor(() => GameScene.Inventory.checkIfItemAllreadyExist(Items.TipJar)));
-		Player.Wait(4.1f);
-		Player.Click(GameScene.At("Player"));
-		Assert.Equal(0, animator.GetInteger("state"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("It's tighly shut, I'll pick it up.")));
+		Assert.True(inventory.checkIfItemAllreadyExist(Items.TipJar));
+		Assert.False(GameScene.Get<SpriteRenderer>("TipJar").enabled);
+		Assert.True(GameScene.Manager.IsMovementObstructed);
 		animator.Play("BartenderRising");
 		Player.Frame();
 		Assert.True(GameScene.Shows("Hey! That jar stays on my counter."));
-		Assert.True(GameScene.WaitFor(() => !GameScene.Inventory.checkIfItemAllreadyExist(Items.TipJar)));
+		Assert.False(GameScene.Shows("It's tighly shut, I'll pick it up."));
+		Assert.True(GameScene.WaitFor(() => !inventory.checkIfItemAllreadyExist(Items.TipJar)));
 		Assert.True(GameScene.Get<SpriteRenderer>("TipJar").enabled);
 		Assert.False(GameScene.Manager.IsMovementObstructed);
 	}
@@ -44,76 +47,73 @@ public class BarTests
 	public void TheBartenderServesTheDrinkThroughHisAnimationStatesWithTheirSoundsAndProps()
 	{
 		GameScene.Start();
-		var bartender = GameObject.Find("Bartender");
-		var barman = bartender.GetComponent<BartenderObject>();
-		var animator = bartender.GetComponent<Animator>();
-		barman.openingCoalaCola = new AudioClip { name = "pop" };
-		barman.preparingColumnaLibre = new AudioClip { name = "pour" };
-		barman.servingColumnaLibre = new AudioClip { name = "slide" };
+		var barman = GameScene.Get<BartenderObject>("Bartender");
 		Assert.False(GameScene.Get<SpriteRenderer>("BottleCap").enabled);
 		Assert.False(GameScene.Get<BoxCollider2D>("ColumnaLibre").enabled);
 
-		bartender.SendMessage("OpenCoalaCola");
-		bartender.SendMessage("PlayPopSound");
-		bartender.SendMessage("PrepareColumnaLibre");
+		GameScene.Choose("Bartender", "A Columna Libre, please.", 180f);
+		Assert.True(GameScene.WaitFor(() => !Dialoguer.GetGlobalBoolean(Variables.BartenderIsServing)));
 		Assert.True(GameScene.Get<SpriteRenderer>("BottleCap").enabled);
 		Assert.True(GameScene.Get<Animator>("BottleCap").GetBool("pop"));
-		Assert.True(Played("Bartender", "pop"));
-		Assert.Equal(4, animator.GetInteger("state"));
-
-		Dialoguer.SetGlobalBoolean(Variables.BartenderIsServing, true);
-		animator.Play("BartenderOpeningCoalaCola");
-		Player.Frame();
-		Assert.Equal(0, animator.GetInteger("state"));
-		animator.Play("BartenderPreparingColumnaLibre");
-		Player.Frame();
+		Assert.True(Played("Bartender", "OpeningCoalaCola"));
 		Assert.Contains(GameScene.Get<AudioSource>("Bartender").played, p => p.clip == barman.preparingColumnaLibre && p.volumeScale == 0.6f);
-		animator.Play("BartenderServingColumnaLibre");
-		Player.Frame();
-		Assert.True(Played("Bartender", "slide"));
-		bartender.SendMessage("ServeColumnaLibre");
+		Assert.True(Played("Bartender", "ServingColumnaLibre"));
 		Assert.True(GameScene.Get<BoxCollider2D>("ColumnaLibre").enabled);
 		Assert.True(GameScene.Get<Animator>("ColumnaLibre").GetBool("slide"));
-		animator.Play("BartenderIdle");
-		Player.Frame();
-		Assert.False(Dialoguer.GetGlobalBoolean(Variables.BartenderIsServing));
 
-		barman.ShowExclamation();
-		Player.Frame();
-		Assert.True(GameScene.Shows("Please don't touch that!"));
+		Player.Click(GameScene.At("Bartender"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Nothing, thanks.")));
+		Assert.False(GameScene.Shows("A Columna Libre, please."));
 	}
 
 	[Fact]
-	public void TheSealedJarIsTakenWhileTheBartenderLooksAwayAndOpenedForTheCoinWithTheSpoonRenamed()
+	public void TheSealedJarOpensToTheSpoonOnlyWhileTheBartenderLooksAwayAndTheSpoonIsRenamed()
 	{
 		GameScene.Start();
 		var jar = GameScene.Get<TipJarPickableObject>("TipJar");
 		var inventory = GameScene.Inventory;
 		inventory.PickUpItem(Items.Spoon, null);
+		Player.Frame();
 
+		Player.Drag(GameScene.At("spoon"), GameScene.At("TipJar"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Not while he's watching.")));
+		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
 		Player.Click(GameScene.At("TipJar"));
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Please don't touch that!")));
 		Assert.False(inventory.checkIfItemAllreadyExist(Items.TipJar));
+		Assert.Equal(TipJarPickableObject.TipJarState.SealedCoin, jar.State);
 		Player.Wait(4.1f);
 
-		GameObject.Find("Bartender").SendMessage("DistractBartender", "Rum");
-		Player.Click(GameScene.At("TipJar"));
-		Player.Frame();
-		Assert.True(GameScene.Shows("It's tighly shut, I'll pick it up."));
-		Assert.True(inventory.checkIfItemAllreadyExist(Items.TipJar));
-		Assert.False(GameScene.Get<SpriteRenderer>("TipJar").enabled);
-		Assert.True(GameScene.Manager.IsMovementObstructed);
-
-		jar.gameObject.SendMessage("OpenJarAndTakeMoney");
-		Assert.True(inventory.checkIfItemAllreadyExist(Items.Coin));
-		Assert.False(inventory.checkIfItemAllreadyExist(Items.TipJar));
+		GameScene.Choose("Bartender", Cellar, 150f);
+		Player.Drag(GameScene.At("spoon"), GameScene.At("TipJar"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("The spoon makes a fine jar opener.")));
+		Assert.True(GameScene.WaitFor(() => inventory.checkIfItemAllreadyExist(Items.Coin)));
 		Assert.Equal(TipJarPickableObject.TipJarState.Empty, jar.State);
 		Assert.Equal(0, Dialoguer.GetGlobalFloat(Variables.TipJarState));
-		Assert.True(GameScene.Get<SpriteRenderer>("TipJar").enabled);
-		Assert.False(GameScene.Manager.IsMovementObstructed);
 		Assert.Equal("jar opener", inventory.GetItemObjectById(Items.Spoon).itemName);
 		Player.Frame();
 		Assert.Equal("jar opener", GameObject.Find("spoon").GetComponent<ItemOnObject>().item.itemName);
+
+		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+		Player.Drag(GameScene.At("spoon"), GameScene.At("TipJar"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("It's open already, no need for the spoon.")));
+		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+		Assert.Equal(1, inventory.ItemsInInventory.Single(i => i.itemID == Items.Coin).itemValue);
+	}
+
+	[Fact]
+	public void TheSpoonAlsoOpensTheJarSealedWithBothCoins()
+	{
+		GameScene.Start();
+		var jar = GameScene.Get<TipJarPickableObject>("TipJar");
+		jar.State = TipJarPickableObject.TipJarState.SealedBothCoins;
+		GameScene.Inventory.PickUpItem(Items.Spoon, null);
+
+		GameScene.Choose("Bartender", Cellar, 150f);
+		Player.Drag(GameScene.At("spoon"), GameScene.At("TipJar"));
+
+		Assert.True(GameScene.WaitFor(() => jar.State == TipJarPickableObject.TipJarState.FakeCoin));
+		Assert.True(GameScene.Inventory.checkIfItemAllreadyExist(Items.Coin));
 	}
 
 	[Fact]
@@ -122,7 +122,7 @@ public class BarTests
 		GameScene.Start();
 		var jar = GameScene.Get<TipJarPickableObject>("TipJar");
 		jar.State = TipJarPickableObject.TipJarState.Coin;
-		GameObject.Find("Bartender").SendMessage("DistractBartender", "Rum");
+		GameScene.Choose("Bartender", Cellar, 150f);
 
 		Player.Click(GameScene.At("TipJar"));
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Take the coin.")));

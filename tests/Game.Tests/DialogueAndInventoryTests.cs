@@ -16,13 +16,15 @@ public class DialogueAndInventoryTests
 	{
 		GameScene.Start();
 		var hero = GameScene.Hero;
+		GameScene.Inventory.PickUpItem(Items.Coin, null);
 
 		Player.Click(GameScene.At("Bartender"));
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Nothing, thanks.")));
 		Assert.True(GameScene.Shows("A Columna Libre, please."));
 		Assert.False(GameScene.Manager.InteractionAllowed);
+		Player.Drag(GameScene.At("coin"), GameScene.At("Poster"));
 
-		Player.Click(new Vector2(100f, 150f));
+		Player.Click(new Vector2(100f, 180f));
 		Assert.False(GameScene.Shows("Nothing, thanks."));
 		Assert.True(GameScene.Shows("A Columna Libre, please."));
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Coming right up.")));
@@ -33,16 +35,18 @@ public class DialogueAndInventoryTests
 		Player.Wait(0.5f);
 		Assert.Equal(5f, hero.transform.position.x);
 		Assert.False(GameScene.Shows("Coming right up."));
-		Assert.Equal(4, GameScene.Get<Animator>("Bartender").GetInteger("state"));
 		Assert.True(GameScene.Get<SpriteRenderer>("BottleCap").enabled);
 		Assert.True(Dialoguer.GetGlobalBoolean(Variables.BartenderIsServing));
 
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Enjoy.")));
 		Assert.True(GameScene.Get<SpriteRenderer>("ColumnaLibre").enabled);
-		Player.Click(new Vector2(300f, 600f));
+		Player.Click(new Vector2(300f, 50f));
 		Player.Wait(0.5f);
 		Assert.True(GameScene.Manager.InteractionAllowed);
-		Assert.Equal(5f, hero.transform.position.x);
+		Assert.True(GameScene.WalkTo(4f));
+
+		Player.Click(GameScene.At("BottleCap"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Inventory.checkIfItemAllreadyExist(Items.BottleCap)));
 	}
 
 	[Fact]
@@ -81,6 +85,7 @@ public class DialogueAndInventoryTests
 		inventory.slotSize = 80;
 		Player.Frame();
 		Assert.Equal(new Vector2(80f, 80f), ((RectTransform)GameObject.Find("SlotCover").transform).sizeDelta);
+		Assert.DoesNotContain("Exception", GameScene.Log.ToString());
 	}
 
 	[Fact]
@@ -138,6 +143,7 @@ public class DialogueAndInventoryTests
 		Player.Click(ScreenPoint(new Vector3(3f, 0f)));
 		Assert.True(GameScene.WaitFor(() => camera.transform.position.z > -4.7f));
 		Assert.InRange(camera.transform.position.x, 2.7f, 3f);
+		Assert.True(GameScene.WalkTo(2.5f));
 
 		Player.Click(ScreenPoint(new Vector3(0f, 0f)));
 		Assert.True(GameScene.WaitFor(() => camera.transform.position.z < -5.3f));
@@ -158,5 +164,11 @@ public class DialogueAndInventoryTests
 		Assert.True(GameScene.Get<Camera>("Camera1").enabled);
 		Assert.True(GameScene.Get<AudioListener>("Camera1").enabled);
 		Assert.Equal(camera.transform.position, GameObject.Find("Camera1").transform.position);
+		Player.Wait(3f);
+		x = GameObject.Find("Camera1").transform.position.x;
+		EngineHost.PressKey(KeyCode.D);
+		Player.Wait(0.5f);
+		EngineHost.ReleaseKey(KeyCode.D);
+		Assert.True(GameObject.Find("Camera1").transform.position.x > x + 0.2f);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,8 +14,12 @@ using Xunit;
 /// </summary>
 static class GameScene
 {
+	/// <summary>What the engine logged (Debug writes to standard error) since the scene started.</summary>
+	public static StringWriter Log;
+
 	public static void Start(Action addToScene = null, bool dismissSplash = true)
 	{
+		Console.SetError(Log = new StringWriter());
 		EngineHost.Reset();
 		Dialoguer.IsDialogueLineSkipped = false;
 		InteractionManager.IsProtagonistIsDraggedOn = false;
@@ -70,6 +75,15 @@ static class GameScene
 			Player.Frame();
 		}
 		return WaitFor(() => Mathf.Abs(Hero.transform.position.x - x) < 0.01f && Hero.GetComponent<Animator>().GetInteger("state") == 0);
+	}
+
+	/// <summary>Clicks the talker, takes the choice on the row at that height once it shows and waits for the talk to end.</summary>
+	public static void Choose(string talker, string choice, float y)
+	{
+		Player.Click(At(talker));
+		Assert.True(WaitFor(() => Shows(choice)));
+		Player.Click(new Vector2(100f, y));
+		Assert.True(WaitFor(() => Manager.InteractionAllowed));
 	}
 
 	/// <summary>Runs frames until the condition holds, for at most the given seconds.</summary>

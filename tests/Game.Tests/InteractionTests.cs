@@ -39,15 +39,18 @@ public class InteractionTests
 	}
 
 	[Fact]
-	public void ALeftClickWalksTheHeroToTheObjectWhichHeUses()
+	public void ALeftClickWalksTheHeroToTheObjectWhichHeUsesWithItsZoomUntilTheRemarkEnds()
 	{
-		GameScene.Start();
+		GameScene.Start(() => GameObject.Find("Poster").GetComponent<ObservableObject>().triggersZoom = true);
+		var camera = GameObject.Find("Camera0").transform;
 
 		Player.Click(GameScene.At("Poster"));
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("A band nobody remembers. Great hair, though.")));
 
 		Assert.Equal(-3f, GameScene.Hero.transform.position.x);
 		Assert.False(GameScene.Manager.InteractionAllowed);
+		Assert.True(GameScene.WaitFor(() => camera.position.z > -4f));
+		Assert.True(GameScene.WaitFor(() => camera.position.z < -5.3f));
 	}
 
 	[Fact]

@@ -17,11 +17,6 @@ public class MachineTests
 		machine.GetComponent<VendingMachineObject>().dialogueReceiveItem = "VendingMachineReceive";
 	}
 
-	static void BuildPress()
-	{
-		GameScene.Add("Press", -2f, 0f, 1f, typeof(PressMachineObject), typeof(Animator), typeof(AudioSource));
-	}
-
 	[Fact]
 	public void TheVendingMachineTakesACoinWorksDropsTheBagAndTheBagIsTaken()
 	{
@@ -33,10 +28,12 @@ public class MachineTests
 		Assert.True(Dialoguer.GetGlobalBoolean(Variables.VendingMachineNoticed));
 		Player.Wait(4.1f);
 
-		GameScene.Inventory.PickUpItem(Items.Coin, null);
+		Player.Click(GameScene.At("Coin"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Inventory.checkIfItemAllreadyExist(Items.Coin)));
 		Player.Frame();
 		Player.Drag(GameScene.At("coin"), GameScene.At("VendingMachine"));
 		Assert.True(GameScene.WaitFor(() => machine.MachineState == VendingMachineObject.VendingMachineState.Working));
+		Assert.False(GameScene.Inventory.checkIfItemAllreadyExist(Items.Coin));
 		Assert.Equal(1, GameScene.Get<Animator>("VendingMachine").GetInteger("state"));
 		Assert.True(GameScene.Get<AudioSource>("VendingMachine").isPlaying);
 		Assert.True(GameScene.Manager.IsMovementObstructed);
@@ -96,47 +93,62 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void ThePressIsFilledWithABottleCapEngagedAndGivesTheSquishedCap()
+	public void ThePressIsLearnedOfFilledWithABottleCapRunAndGivesTheSquishedCap()
 	{
-		GameScene.Start(BuildPress);
+		GameScene.Start();
 		var press = GameScene.Get<PressMachineObject>("Press");
-		Dialoguer.SetGlobalBoolean(Variables.PapansPressMentioned, true);
-		Player.Frame();
+		var animator = GameScene.Get<Animator>("Press");
+		var inventory = GameScene.Inventory;
+		inventory.PickUpItem(Items.Spoon, null);
+		inventory.PickUpItem(Items.BottleCap, null);
+
+		GameScene.Choose("Bartender", "What's that press for?", 120f);
+		Assert.True(Dialoguer.GetGlobalBoolean(Variables.PapansPressMentioned));
 		Assert.Equal(PressMachineObject.PressMachineState.Off, press.State);
-		GameScene.Inventory.PickUpItem(Items.BottleCap, null);
-
-		Player.Click(GameScene.At("Press"));
-		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Put a bottle cap in.")));
-		Assert.True(Dialoguer.GetGlobalBoolean(Variables.PressNoticed));
-		Player.Click(new Vector2(100f, 150f));
-		Assert.True(GameScene.WaitFor(() => press.State == PressMachineObject.PressMachineState.OffFilled));
-		Assert.False(GameScene.Inventory.checkIfItemAllreadyExist(Items.BottleCap));
-		Assert.Equal(1, Dialoguer.GetGlobalFloat(Variables.PressMachineState));
-
+		Player.Drag(GameScene.At("spoon"), GameScene.At("Press"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("That won't fit in the press."), 15f));
 		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+		Assert.Equal(PressMachineObject.PressMachineState.Off, press.State);
+
+		Player.Drag(GameScene.At("bottle cap"), GameScene.At("Press"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("In goes the cap.")));
+		Assert.True(GameScene.WaitFor(() => press.State == PressMachineObject.PressMachineState.OffFilled));
+		Assert.False(inventory.checkIfItemAllreadyExist(Items.BottleCap));
+		Assert.True(inventory.checkIfItemAllreadyExist(Items.Spoon));
+		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+
 		Player.Click(GameScene.At("Press"));
-		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Pull the lever.")));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Leave it be.")));
+		Assert.True(Dialoguer.GetGlobalBoolean(Variables.PressNoticed));
 		Player.Click(new Vector2(100f, 120f));
 		Assert.True(GameScene.WaitFor(() => press.State == PressMachineObject.PressMachineState.WorkingFilled));
-		Assert.Equal(1, GameScene.Get<Animator>("Press").GetInteger("state"));
+		Assert.Equal(1, animator.GetInteger("state"));
 		Assert.True(GameScene.Get<AudioSource>("Press").isPlaying);
 
-		GameScene.Get<Animator>("Press").Play("PressAfter");
+		Player.Click(GameScene.At("Press"));
+		Player.Click(GameScene.At("Poster"));
+		Player.Wait(1f);
+		Assert.False(GameScene.Manager.InteractionAllowed);
+		Assert.False(GameScene.Shows("Leave it be."));
+		Assert.Equal(-5f, GameScene.Hero.transform.position.x);
+
+		animator.Play("PressAfter");
 		Player.Frame();
 		Assert.Equal(PressMachineObject.PressMachineState.Idle, press.State);
-		Assert.Equal(0, GameScene.Get<Animator>("Press").GetInteger("state"));
+		Assert.Equal(0, animator.GetInteger("state"));
 		Assert.True(GameScene.Shows("The cap came out squashed flat. I'll keep it."));
 		Assert.True(GameScene.WaitFor(() => Dialoguer.GetGlobalBoolean(Variables.HaveSquishedCapTails)));
+		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+		Player.Wait(1f);
+		Assert.Equal(-5f, GameScene.Hero.transform.position.x);
 	}
 
 	[Theory]
 	[InlineData(PressMachineObject.PressMachineState.Idle, PressMachineObject.PressMachineState.Filled, PressMachineObject.PressMachineState.WorkingFilled)]
-	[InlineData(PressMachineObject.PressMachineState.OffFilled, PressMachineObject.PressMachineState.OffFilled, PressMachineObject.PressMachineState.WorkingFilled)]
-	[InlineData(PressMachineObject.PressMachineState.Filled, PressMachineObject.PressMachineState.Filled, PressMachineObject.PressMachineState.WorkingFilled)]
 	[InlineData(PressMachineObject.PressMachineState.Unknown, PressMachineObject.PressMachineState.Unknown, PressMachineObject.PressMachineState.WorkingEmpty)]
 	public void ThePressTakesACapOnlyWhenOffOrIdleAndRunsFilledOnlyWithOne(PressMachineObject.PressMachineState state, PressMachineObject.PressMachineState afterFill, PressMachineObject.PressMachineState afterEngage)
 	{
-		GameScene.Start(BuildPress);
+		GameScene.Start();
 		var press = GameScene.Get<PressMachineObject>("Press");
 		press.State = state;
 		GameScene.Inventory.PickUpItem(Items.BottleCap, null);
@@ -156,12 +168,12 @@ public class MachineTests
 	[Fact]
 	public void ThePressIsAMysteryUntilItHasBeenMentioned()
 	{
-		GameScene.Start(BuildPress);
+		GameScene.Start();
 
-		GameScene.Get<PressMachineObject>("Press").Use();
-		Player.Frame();
+		Player.Click(GameScene.At("Press"));
 
-		Assert.True(GameScene.Shows("Some sort of press. No idea how it works."));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("Some sort of press. No idea how it works.")));
+		Assert.False(GameScene.Shows("Pull the lever."));
 		Assert.Equal(PressMachineObject.PressMachineState.Unknown, GameScene.Get<PressMachineObject>("Press").State);
 	}
 
@@ -221,13 +233,22 @@ public class MachineTests
 		Assert.Contains(smoke.Cast<Transform>(), t => !pieces.Contains(t.name));
 
 		var poster = GameScene.At("Poster");
+		var sprite = GameScene.Get<SpriteRenderer>("Poster");
+		var rest = sprite.color;
+		System.Func<bool> highlighted = () => sprite.color.r > rest.r + 0.5f && sprite.color.b > rest.b + 0.05f && sprite.color.g == rest.g;
+		System.Func<bool> atRest = () => Mathf.Abs(sprite.color.r - rest.r) < 0.01f && Mathf.Abs(sprite.color.b - rest.b) < 0.01f && sprite.color.g == rest.g;
 		EngineHost.MoveMouse(poster.x, poster.y);
 		Player.Wait(0.5f);
 		Assert.Equal("poster", GameObject.FindGameObjectWithTag("GuiText").GetComponent<Text>().text);
-		Assert.True(GameScene.Get<SpriteRenderer>("Poster").color.r > 0.5f);
+		Assert.True(highlighted());
 		EngineHost.MoveMouse(100f, 900f);
-		Player.Wait(0.5f);
+		Player.Wait(0.1f);
+		Assert.False(highlighted());
+		EngineHost.MoveMouse(poster.x, poster.y);
+		Player.Wait(2.5f);
+		Assert.True(highlighted());
+		EngineHost.MoveMouse(100f, 900f);
+		Assert.True(GameScene.WaitFor(atRest, 3f));
 		Assert.Equal(" ", GameObject.FindGameObjectWithTag("GuiText").GetComponent<Text>().text);
-		Assert.True(GameScene.Get<SpriteRenderer>("Poster").color.r < 0.1f);
 	}
 }

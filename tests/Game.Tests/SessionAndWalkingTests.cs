@@ -29,7 +29,7 @@ public class SessionAndWalkingTests
 		Player.Key(KeyCode.Escape);
 		Assert.Equal(1f, window.alpha);
 		Assert.True(window.blocksRaycasts);
-		GameScene.Get<GuiManager>("GameManager").HideConfirmationWindow();
+		Player.Click(GameScene.At("QuitNo"));
 		Assert.Equal(0f, window.alpha);
 
 		var coin = GameObject.Find("Coin");
@@ -37,9 +37,11 @@ public class SessionAndWalkingTests
 		Assert.True(coin == null);
 		Assert.NotNull(GameObject.Find("Coin"));
 		Assert.Equal(PubScene.Name, SceneManager.GetActiveScene().name);
+		Assert.Equal(0f, GameScene.Get<GuiManager>("GameManager").confirmationWindow.alpha);
+		Assert.DoesNotContain("Exception", GameScene.Log.ToString());
 
-		GameScene.Get<GuiManager>("GameManager").QuitGame();
-		Player.Frame();
+		Player.Key(KeyCode.Escape);
+		Player.Click(GameScene.At("QuitYes"));
 		Assert.Equal("CallToAction", SceneManager.GetActiveScene().name);
 	}
 
@@ -49,7 +51,6 @@ public class SessionAndWalkingTests
 		GameScene.Start();
 		var hero = GameScene.Hero;
 		var animator = hero.GetComponent<Animator>();
-		hero.stepLeftOutside = new AudioClip { name = "step" };
 		var target = hero.setTargetPosition(new Vector3(1300f, 540f));
 
 		Player.Click(new Vector2(1300f, 540f));
@@ -58,7 +59,10 @@ public class SessionAndWalkingTests
 		Player.Frame();
 
 		Assert.Equal(0, animator.GetInteger("state"));
-		Assert.Contains(hero.GetComponent<AudioSource>().played, p => p.clip != null && p.clip.name == "step");
+		Assert.Equal(Animator.StringToHash("ProtagonistIdleBreathRight"), animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+		Assert.Contains(hero.GetComponent<AudioSource>().played, p => p.clip != null && p.clip.name == "StepLeftOutside");
+		Assert.True(GameScene.WalkTo(0f));
+		Assert.Equal(Animator.StringToHash("ProtagonistIdleBreathLeft"), animator.GetCurrentAnimatorStateInfo(0).shortNameHash);
 	}
 
 	[Fact]
