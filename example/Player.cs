@@ -33,6 +33,9 @@ public static class Player
 	};
 	static readonly Dictionary<string, (Animator animator, int clip, float since)> playing = new Dictionary<string, (Animator, int, float)>();
 
+	/// <summary>Called after each frame, once the controllers have played.</summary>
+	public static event System.Action Framed;
+
 	public static void Frame()
 	{
 		EngineHost.Frame(FrameLength);
@@ -50,6 +53,7 @@ public static class Player
 				PlayClips(name, gameObject.GetComponent<Animator>());
 			}
 		}
+		Framed?.Invoke();
 	}
 
 	static void PlayClips(string name, Animator animator)

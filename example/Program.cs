@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Plays the scene: reads one command a line from standard input (or, with none, plays a short default
-/// session) and after each prints what the screen shows.
+/// session); prints each line the moment it appears, and after each command what the screen shows.
 ///   click X Y | click Name      left click at screen pixels (y from the bottom) or on an object
 ///   rclick X Y | rclick Name    right click
 ///   drag X1 Y1 X2 Y2 | drag Name Name   press, move and let go
@@ -21,6 +21,8 @@ public static class Program
 	{
 		"wait 0.5", "click 700 540", "wait 2", "click Coin", "wait 4", "rclick Poster", "wait 1"
 	};
+
+	static string[] onScreen = new string[0];
 
 	public static void Main(string[] args)
 	{
@@ -37,6 +39,7 @@ public static class Program
 			commands.AddRange(defaultSession);
 		}
 
+		Player.Framed += PrintAppearing;
 		EngineHost.Reset();
 		EngineHost.AddScene(PubScene.Name, PubScene.Build);
 		EngineHost.AddScene("CallToAction", null);
@@ -115,7 +118,16 @@ public static class Program
 		}
 		var hover = GameObject.FindGameObjectWithTag("GuiText").GetComponent<Text>().text.Trim();
 		var items = InteractionManager.FindInventory().ItemsInInventory.Select(i => i.itemName + " x" + i.itemValue);
-		Console.WriteLine("  hero x: {0:F2}   hover: {1}   inventory: {2}", hero.transform.position.x, hover.Length > 0 ? hover : "-", string.Join(", ", items.DefaultIfEmpty("-")));
+		var window = GameObject.Find("ConfirmationWindow").GetComponent<CanvasGroup>().alpha > 0f ? "shown (QuitYes, QuitNo)" : "-";
+		Console.WriteLine("  hero x: {0:F2}   hover: {1}   inventory: {2}   quit window: {3}", hero.transform.position.x, hover.Length > 0 ? hover : "-", string.Join(", ", items.DefaultIfEmpty("-")), window);
 		foreach (var label in Player.Labels()) Console.WriteLine("  shows: \"" + label + "\"");
+	}
+
+	/// <summary>Each label that was not on the screen in the frame before.</summary>
+	static void PrintAppearing()
+	{
+		var labels = Player.Labels();
+		foreach (var label in labels.Except(onScreen)) Console.WriteLine("  appears: \"" + label + "\"");
+		onScreen = labels;
 	}
 }

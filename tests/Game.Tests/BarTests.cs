@@ -20,6 +20,10 @@ public class BarTests
 		GameScene.Choose("Bartender", Cellar, 150f);
 		Assert.True(Dialoguer.GetGlobalBoolean(Variables.BartenderDistracted));
 		Assert.Equal(3, animator.GetInteger("state"));
+		Player.Click(GameScene.At("Bartender"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("He's down in the cellar.")));
+		Assert.False(GameScene.Shows(Cellar));
+		Player.Wait(2.1f);
 		animator.Play("BartenderRising");
 		Player.Frame();
 		Assert.False(barman.IsDistracted);

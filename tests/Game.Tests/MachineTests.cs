@@ -101,6 +101,7 @@ public class MachineTests
 		var inventory = GameScene.Inventory;
 		inventory.PickUpItem(Items.Spoon, null);
 		inventory.PickUpItem(Items.BottleCap, null);
+		inventory.PickUpItem(Items.BottleCap, null);
 
 		GameScene.Choose("Bartender", "What's that press for?", 120f);
 		Assert.True(Dialoguer.GetGlobalBoolean(Variables.PapansPressMentioned));
@@ -113,8 +114,13 @@ public class MachineTests
 		Player.Drag(GameScene.At("bottle cap"), GameScene.At("Press"));
 		Assert.True(GameScene.WaitFor(() => GameScene.Shows("In goes the cap.")));
 		Assert.True(GameScene.WaitFor(() => press.State == PressMachineObject.PressMachineState.OffFilled));
-		Assert.False(inventory.checkIfItemAllreadyExist(Items.BottleCap));
+		Assert.Equal(1, inventory.ItemsInInventory.Single(i => i.itemID == Items.BottleCap).itemValue);
 		Assert.True(inventory.checkIfItemAllreadyExist(Items.Spoon));
+		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
+		Player.Drag(GameScene.At("bottle cap"), GameScene.At("Press"));
+		Assert.True(GameScene.WaitFor(() => GameScene.Shows("The press can't take a cap right now.")));
+		Assert.False(GameScene.Shows("In goes the cap."));
+		Assert.True(inventory.checkIfItemAllreadyExist(Items.BottleCap));
 		Assert.True(GameScene.WaitFor(() => GameScene.Manager.InteractionAllowed));
 
 		Player.Click(GameScene.At("Press"));
