@@ -147,6 +147,8 @@ public class BartenderObject : MonoBehaviour {
 			else if (animState.shortNameHash == animStateIdle)
 			{
 				isServing = false;
+				isPreparing = false;
+				isSliding = false;
 				Dialoguer.SetGlobalBoolean(Variables.BartenderIsServing, false);
 			}			
 		}

@@ -12,7 +12,7 @@ public class CreateTextItemDatabase
 	public static void create()
 	{
 		asset = ScriptableObject.CreateInstance<TextItemDataBaseList> ();
-		AssetDatabase.CreateAsset (asset, "Resources/Databases/TextItemDatabase.asset");
+		AssetDatabase.CreateAsset (asset, "Assets/Resources/Databases/TextItemDatabase.asset");
 		AssetDatabase.SaveAssets ();
 	}
 #endif

@@ -293,12 +293,11 @@ public class ProtagonistController : MonoBehaviour {
 
 	void OnGUI() {
 		if (isShowingThoughts) {
-			// The timer advances once per OnGUI call, and Unity may call OnGUI more than once per
-			// frame.
+			// Unity calls OnGUI more than once per frame, so the timer advances on the repaint only.
 			if (timer <= descriptorDuration) {
 				var worldPosition = new Vector2(transform.position.x, transform.position.y+1.2f);
 				DialogueHelper.ShowTextBubble(worldPosition, thoughtsContent, dialogFirstPersonStyle);
-				timer += Time.smoothDeltaTime;
+				if (Event.current.type == EventType.Repaint) timer += Time.smoothDeltaTime;
 			} else {
 				isShowingThoughts = false;
 			}

@@ -44,7 +44,7 @@ public class Smoke : MonoBehaviour
 
         // Taken from the last seeded child; every clone gets this name plus a fresh Guid so that
         // names never repeat.
-        originalName = clones.Last.Value.name;
+        if (clones.Last != null) originalName = clones.Last.Value.name;
     }
 
     private void FixedUpdate()

@@ -104,8 +104,11 @@ namespace UnityEngine
 			}
 			Broadcast("LateUpdate");
 			Labels.Clear();
-			Event.current = new Event { mousePosition = new Vector2(Input.mouse.x, Screen.height - Input.mouse.y) };
-			Broadcast("OnGUI");
+			foreach (var type in new[] { EventType.Layout, EventType.Repaint })
+			{
+				Event.current = new Event { type = type, mousePosition = new Vector2(Input.mouse.x, Screen.height - Input.mouse.y) };
+				Broadcast("OnGUI");
+			}
 			foreach (var obj in destroyQueue.ToList()) Remove(obj);
 			destroyQueue.Clear();
 			if (sceneToLoad != null) LoadPendingScene();

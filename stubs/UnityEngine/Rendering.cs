@@ -99,20 +99,24 @@ namespace UnityEngine
 		public GUIStyle GetStyle(string styleName) { return customStyles.FirstOrDefault(s => string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase)); }
 	}
 
+	public enum EventType { Layout, Repaint }
+
 	public class Event
 	{
 		public static Event current { get; internal set; }
+
+		public EventType type;
 
 		/// <summary>In GUI coordinates: y runs down from the top of the screen.</summary>
 		public Vector2 mousePosition;
 	}
 
-	/// <summary>Records each label of the frame in EngineHost.Labels.</summary>
+	/// <summary>Records each label of the frame's repaint in EngineHost.Labels.</summary>
 	public static class GUI
 	{
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, new GUIContent(text), style); }
 
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { EngineHost.Labels.Add((position, content.text, style.normal.textColor)); }
+		public static void Label(Rect position, GUIContent content, GUIStyle style) { if (Event.current.type == EventType.Repaint) EngineHost.Labels.Add((position, content.text, style.normal.textColor)); }
 	}
 
 	/// <summary>Keeps its parameters; its state changes only by Play, where the host stands in for an animation reaching a state.</summary>

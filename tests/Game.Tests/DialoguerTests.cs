@@ -81,9 +81,15 @@ public class DialoguerTests
 	[InlineData("### Bad\n##ASSIGN\n#SETNUM TipJarState many\n")]
 	[InlineData("### Bad\n##PROTAGONIST\n#CHOICE a\n#GOTO #END\n")]
 	[InlineData("### Bad\n##COND\n#SWITCHNUM TipJarState\n#CASE one\n")]
+	[InlineData("### Bad\n##COND\n")]
+	[InlineData("### Bad\n##ASSIGN\n")]
+	[InlineData("### Bad\n##MESSAGE")]
 	public void AFileWithAFormatErrorIsSkippedAndTheOthersStay(string script)
 	{
+		Console.SetError(GameScene.Log = new StringWriter());
 		Load(script, "### Good\n##TEXT\nFine.\n");
+
+		Assert.DoesNotContain("Exception", GameScene.Log.ToString());
 
 		Assert.False(Run("Bad"));
 		Assert.True(Run("Good"));
@@ -97,6 +103,17 @@ public class DialoguerTests
 		Run("Names");
 
 		Assert.Equal(new[] { "N: One. 7", "N: Two. 7" }, said);
+		Assert.True(ended);
+	}
+
+	[Fact]
+	public void AnEndBeforeTheLastPhaseLeavesTheLastPhaseEndingTheDialogue()
+	{
+		Load("### Early\n##TEXT\nOne.\n#GOTO last\n\n##END\n\n##TEXT last #DUR 2.5\nTwo.\n");
+
+		Run("Early");
+
+		Assert.Equal(new[] { "N: One. 7", "N: Two. 2.5" }, said);
 		Assert.True(ended);
 	}
 
@@ -197,9 +214,16 @@ public class DialoguerTests
 	[InlineData("#SETNUMADD", "gold", new[] { "x" })]
 	[InlineData("#SETWHATEVER", "gold", new[] { "1" })]
 	[InlineData("", "gold", new[] { "1" })]
+	[InlineData("#SETNUM", "gold", new string[0])]
 	public void AnAssignmentWithABadNameCommandOrNumberIsNone(string command, string name, string[] values)
 	{
 		Assert.Null(AdvancedDialoguerHelper.GetAssignment(command, name, values));
+	}
+
+	[Fact]
+	public void ANumberConditionWithoutAValueIsNone()
+	{
+		Assert.Null(AdvancedDialoguerHelper.GetCondition("#IFNUMEQUAL", "TipJarState", new string[0]));
 	}
 
 	[Fact]

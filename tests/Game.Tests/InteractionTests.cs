@@ -13,6 +13,8 @@ public class InteractionTests
 
 		Assert.True(GameScene.Shows("A faded poster."));
 		Assert.Equal(0f, GameScene.Hero.transform.position.x);
+		Player.Wait(3.5f);
+		Assert.True(GameScene.Shows("A faded poster."));
 	}
 
 	[Fact]

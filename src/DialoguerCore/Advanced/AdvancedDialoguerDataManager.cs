@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -113,11 +114,10 @@ namespace DialoguerCore.Advanced
                                                             if (c < command.Length)
                                                             {
                                                                 var durationString = command[c];
-                                                                // float.TryParse uses the current culture, so the
-                                                                // decimal separator in "#DUR 3.5" depends on the
-                                                                // machine. A value that fails to parse is logged,
-                                                                // and the default is used.
-                                                                if (!float.TryParse(durationString, out duration))
+                                                                // The value is read with the invariant culture, so
+                                                                // "#DUR 3.5" is 3.5 on every machine. A value that
+                                                                // fails to parse is logged, and the default is used.
+                                                                if (!float.TryParse(durationString, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
                                                                 {
                                                                     LogUnknownCommandOrLiteral(lineNumber, durationString, file, line);
                                                                     duration = DefaultDuration;
@@ -216,7 +216,7 @@ namespace DialoguerCore.Advanced
                                                 // After the ##COND header the next line must be #IF
                                                 // (a single test) or #SWITCHNUM/#SWITCHSTRING
                                                 // (several cases).
-                                                if (line.StartsWith("#IF", StringComparison.OrdinalIgnoreCase))
+                                                if (!string.IsNullOrEmpty(line) && line.StartsWith("#IF", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     conditionParts = line.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
                                                     if (conditionParts.Length >= 2)
@@ -285,7 +285,7 @@ namespace DialoguerCore.Advanced
                                                         }
                                                     }
                                                 }
-                                                else if (line.StartsWith("#SWITCH", StringComparison.OrdinalIgnoreCase))
+                                                else if (!string.IsNullOrEmpty(line) && line.StartsWith("#SWITCH", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     var variableType = DialoguerEditor.VariableEditorTypes.None;
                                                     conditionParts = line.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
@@ -345,7 +345,7 @@ namespace DialoguerCore.Advanced
                                                                             {
                                                                                 // A case value that fails to parse as a float ends
                                                                                 // the switch and drops the file.
-                                                                                if (!float.TryParse(lineData[1], out floatValue))
+                                                                                if (!float.TryParse(lineData[1], NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
                                                                                 {
                                                                                     wrongFormat = true;
                                                                                     break;
@@ -451,7 +451,7 @@ namespace DialoguerCore.Advanced
                                                             if (c < command.Length)
                                                             {
                                                                 var durationString = command[c];
-                                                                if (!float.TryParse(durationString, out duration))
+                                                                if (!float.TryParse(durationString, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
                                                                 {
                                                                     LogUnknownCommandOrLiteral(lineNumber, durationString, file, line);
                                                                     duration = DefaultDuration;
@@ -539,7 +539,7 @@ namespace DialoguerCore.Advanced
                                                                         if (c < lineData.Length)
                                                                         {
                                                                             var durationString = lineData[c];
-                                                                            if (!float.TryParse(durationString, out duration))
+                                                                            if (!float.TryParse(durationString, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
                                                                             {
                                                                                 LogUnknownCommandOrLiteral(lineNumber, durationString, file, line);
                                                                                 duration = DefaultDuration;
@@ -760,7 +760,7 @@ namespace DialoguerCore.Advanced
                                                                     if (c < lineData.Length)
                                                                     {
                                                                         var durationString = lineData[c];
-                                                                        if (!float.TryParse(durationString, out duration))
+                                                                        if (!float.TryParse(durationString, NumberStyles.Float, CultureInfo.InvariantCulture, out duration))
                                                                         {
                                                                             LogUnknownCommandOrLiteral(lineNumber, durationString, file, line);
                                                                             duration = DefaultDuration;
@@ -892,7 +892,7 @@ namespace DialoguerCore.Advanced
                                                 if (assignment == null)
                                                 {
                                                     line = AdvanceLine(streamReader, ref lineNumber);
-                                                    if (line.StartsWith("#SET", StringComparison.OrdinalIgnoreCase))
+                                                    if (!string.IsNullOrEmpty(line) && line.StartsWith("#SET", StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         var assignmentData = line.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
                                                         if (assignmentData.Length >= 2)
@@ -956,7 +956,7 @@ namespace DialoguerCore.Advanced
                                                 // [value]". Only one value token is kept; a fourth
                                                 // token is logged. A missing method leaves it empty,
                                                 // and the phase is still added.
-                                                if (line.StartsWith("#SEND", StringComparison.OrdinalIgnoreCase))
+                                                if (!string.IsNullOrEmpty(line) && line.StartsWith("#SEND", StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     var messageData = line.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
                                                     if (string.Equals(messageData[0], "#SEND", StringComparison.OrdinalIgnoreCase))
@@ -1053,11 +1053,12 @@ namespace DialoguerCore.Advanced
 
                                 if (!formatError)
                                 {
-                                    // If the file had no ##END, one is appended. The last phase's
-                                    // fall-through id, phaseId + 1, is then the index of this
-                                    // appended phase. For example, five phases with ids 0..4 fall
-                                    // through to 5, which is the EndPhase added here.
-                                    if (endPhaseId < 0)
+                                    // If the file had no ##END, or its last phase is not one, an
+                                    // end phase is appended. The last phase's fall-through id,
+                                    // phaseId + 1, is then the index of this appended phase. For
+                                    // example, five phases with ids 0..4 fall through to 5, which is
+                                    // the EndPhase added here.
+                                    if (endPhaseId < 0 || !(phases[phases.Count - 1] is EndPhase))
                                     {
                                         phases.Add(new EndPhase());
                                         endPhaseId = phases.Count - 1;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DialoguerCore;
 using UnityEngine;
@@ -98,7 +99,7 @@ namespace DialoguerCore.Advanced
                     // Only the first value is parsed and the rest are ignored, so ["5", "extra"]
                     // gives SetFloatValue 5. A missing or unparseable value produces no
                     // assignment.
-                    badAssignment = assignmentValues == null || !float.TryParse(assignmentValues[0], out setFloatValue);
+                    badAssignment = assignmentValues == null || assignmentValues.Length == 0 || !float.TryParse(assignmentValues[0], NumberStyles.Float, CultureInfo.InvariantCulture, out setFloatValue);
                 }
                 else if (variableType == DialoguerEditor.VariableEditorTypes.String && assignmentValues != null)
                 {
@@ -209,7 +210,7 @@ namespace DialoguerCore.Advanced
                 bool badCondition = false;
                 if (variableType == DialoguerEditor.VariableEditorTypes.Float)
                 {
-                    badCondition = conditionalValues == null || !float.TryParse(conditionalValues[0], out conditionalFloatValue);
+                    badCondition = conditionalValues == null || conditionalValues.Length == 0 || !float.TryParse(conditionalValues[0], NumberStyles.Float, CultureInfo.InvariantCulture, out conditionalFloatValue);
                 }
                 else if (variableType == DialoguerEditor.VariableEditorTypes.String && conditionalValues != null)
                 {
