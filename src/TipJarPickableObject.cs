@@ -10,7 +10,7 @@ public class TipJarPickableObject : ClickableObject, IClickable, IReceivable
     public string dialoguePickUpJar = "It's tighly shut, I'll pick it up.";
 
     private Inventory inventory;
-    private static readonly int itemId = 1;
+    private static readonly int itemId = Items.TipJar;
     private TipJarState state;
 
     public string jarOpenerName = "jar opener";
@@ -200,9 +200,7 @@ public class TipJarPickableObject : ClickableObject, IClickable, IReceivable
         if (string.Equals(money, "Coin", StringComparison.OrdinalIgnoreCase))
         {
             inventory.RemoveItem(Items.Coin);
-            var totalTips = Dialoguer.GetGlobalFloat(Variables.TipsGivenTotal);
-            var newTotalTips = totalTips + 1;
-            Dialoguer.SetGlobalFloat(Variables.TipsGivenTotal, newTotalTips);
+            Dialoguer.SetGlobalFloat(Variables.TipsGivenTotal, Dialoguer.GetGlobalFloat(Variables.TipsGivenTotal) + 1);
 
             // Giving a real coin to a sealed jar leaves the state unchanged, while a fake coin
             // turns SealedCoin into SealedBothCoins.
@@ -222,9 +220,7 @@ public class TipJarPickableObject : ClickableObject, IClickable, IReceivable
         {
             if (string.Equals(money, "FakeCoin", StringComparison.OrdinalIgnoreCase))
             {
-                var totalTips = Dialoguer.GetGlobalFloat(Variables.TipsGivenTotal);
-                var newTotalTips = totalTips + 1;
-                Dialoguer.SetGlobalFloat(Variables.TipsGivenTotal, newTotalTips);
+                Dialoguer.SetGlobalFloat(Variables.TipsGivenTotal, Dialoguer.GetGlobalFloat(Variables.TipsGivenTotal) + 1);
 
                 inventory.RemoveItem(Items.FakeCoin);
 
