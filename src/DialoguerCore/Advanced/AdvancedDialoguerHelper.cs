@@ -50,8 +50,7 @@ namespace DialoguerCore.Advanced
                 case DialoguerCore.Advanced.Constants.CommandSetBoolTrue:
                     equation = DialoguerEditor.VariableEditorSetEquation.Equals;
                     variableType = DialoguerEditor.VariableEditorTypes.Boolean;
-                    // This expression always evaluates to true.
-                    setBoolValue = bool.TrueString.Equals(bool.TrueString);
+                    setBoolValue = true;
                     break;
                 case DialoguerCore.Advanced.Constants.CommandSetBoolToggle:
                     // Toggle needs no value. SetBoolValue stays false and assignmentValues are not
