@@ -178,11 +178,11 @@ public class Smoke : MonoBehaviour
 
     private GameObject cloneChild(Vector3 positionOfClone, GameObject original)
     {
-        GameObject pun2Clone = Instantiate(original, positionOfClone, mainChild.transform.rotation) as GameObject;
+        GameObject clone = Instantiate(original, positionOfClone, mainChild.transform.rotation) as GameObject;
         // The same parent is needed so that moveAll moves the clone along with the rest.
-        pun2Clone.transform.parent = original.transform.parent;
-        pun2Clone.name = originalName + Guid.NewGuid();
-        return pun2Clone;
+        clone.transform.parent = original.transform.parent;
+        clone.name = originalName + Guid.NewGuid();
+        return clone;
     }
 
     private Vector3 GetNewPosition(GameObject smoke, CustomGlobalEnums.DirectionsEnum side)
