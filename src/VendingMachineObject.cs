@@ -14,7 +14,7 @@ public class VendingMachineObject : ClickableObject, IClickable, IReceivable {
 
     private Animator anim;
     private Inventory inventory;
-    private AudioSource pressAudio;
+    private AudioSource vendingMachineAudio;
 
     /// <summary>
     /// Integer animator parameter; Engage sets it to 1 to start dispensing.
@@ -37,7 +37,7 @@ public class VendingMachineObject : ClickableObject, IClickable, IReceivable {
         interactionManager = InteractionManager.FindInteractionManager();
         inventory = InteractionManager.FindInventory();
         dialogueRepository = InteractionManager.FindDialogueRepository();
-        pressAudio = GetComponent<AudioSource>();
+        vendingMachineAudio = GetComponent<AudioSource>();
     }
     void Update() {
         // Working lasts until the animator reaches the "VendingMachineAfter" state; movement stays
@@ -119,7 +119,7 @@ public class VendingMachineObject : ClickableObject, IClickable, IReceivable {
     public void Engage() {
         inventory.RemoveItem(Items.Coin);
         TriggerZoom(false);
-        pressAudio.Play();
+        vendingMachineAudio.Play();
         anim.SetInteger(state, 1);
         MachineState = VendingMachineState.Working;
         interactionManager.IsMovementObstructed = true;
