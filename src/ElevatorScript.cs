@@ -96,10 +96,10 @@ public class ElevatorScript : MonoBehaviour
     /// </summary>
     public void setMoveToPosition(int newPosition)
     {
-        int itemPos = moveToPositionIndex + newPosition;
-        if (itemPos >= 0 && itemPos < positions.Length)
+        int positionIndex = moveToPositionIndex + newPosition;
+        if (positionIndex >= 0 && positionIndex < positions.Length)
         {
-            moveToPositionIndex = itemPos;
+            moveToPositionIndex = positionIndex;
         }
     }
 
