@@ -50,10 +50,10 @@ public class CameraFollowObject : MonoBehaviour
 		referenceVector = Vector3.Lerp(referenceVector, zoomPanVector, smoothZ * Time.deltaTime);
 
         
-		Vector3 newVector3 = new Vector3(objectInWorldPosition.x + referenceVector.x, objectInWorldPosition.y + cameraVerticalOffset
+		Vector3 targetPosition = new Vector3(objectInWorldPosition.x + referenceVector.x, objectInWorldPosition.y + cameraVerticalOffset
                                          + referenceVector.y, referenceVector.z); 
 		
-		activeCamera.transform.position = Vector3.Lerp(activeCamera.transform.position, newVector3, smooth * Time.deltaTime);
+		activeCamera.transform.position = Vector3.Lerp(activeCamera.transform.position, targetPosition, smooth * Time.deltaTime);
 
 	}
 
