@@ -68,7 +68,7 @@ public class InteractionManager : MonoBehaviour {
 	/// Set by ProtagonistController.OnMouseOver when a dragged item is released over the hero. It
 	/// is consumed and cleared in ProtagonistController.Update.
 	/// </summary>
-	public static bool IsProtagonistIsDraggedOn {
+	public static bool IsProtagonistDraggedOn {
 		get;
 		set;
 	}

@@ -218,7 +218,7 @@ public class ItemOnObject : MonoBehaviour, IEventSystemHandler, IPointerEnterHan
                 // The null check short-circuits before IsDraggedOn is read.
                 if (lastObject == null || !lastObject.IsDraggedOn)
                 {
-                    if (!InteractionManager.IsProtagonistIsDraggedOn)
+                    if (!InteractionManager.IsProtagonistDraggedOn)
                     {
                         textRepository.StartConversation("NegativeActionLines");
                     }

@@ -79,14 +79,14 @@ public class ProtagonistController : MonoBehaviour {
 	void Update () {
 		AnimatorStateInfo currentState = anim.GetCurrentAnimatorStateInfo (0);
 		if (interactionManager.InteractionAllowed) {
-			if (InteractionManager.IsProtagonistIsDraggedOn) {
+			if (InteractionManager.IsProtagonistDraggedOn) {
 				ItemOnObject item = interactionManager.GetSelectedInventoryItem();
 				if(item != null) {
 					textRepository.StartConversation(item.item.leftClickText, item.gameObject, null, false);
 				}
 				interactionObject = null;
 				targetPosition = transform.position;
-				InteractionManager.IsProtagonistIsDraggedOn = false;
+				InteractionManager.IsProtagonistDraggedOn = false;
 			} else if(interactionObject != null && interactionObject.IsRightClick) {
 				TurnTowardsObject();
 				IClickable clickable = interactionObject as IClickable;
@@ -268,7 +268,7 @@ public class ProtagonistController : MonoBehaviour {
 	void OnMouseOver() {
 		//If has item in hand and clicked
 		if(Input.GetMouseButtonUp(0) && interactionManager.IsItemDragged) {
-			InteractionManager.IsProtagonistIsDraggedOn = true;
+			InteractionManager.IsProtagonistDraggedOn = true;
 		}
 	}
 

@@ -22,7 +22,7 @@ static class GameScene
 		Console.SetError(Log = new StringWriter());
 		EngineHost.Reset();
 		Dialoguer.IsDialogueLineSkipped = false;
-		InteractionManager.IsProtagonistIsDraggedOn = false;
+		InteractionManager.IsProtagonistDraggedOn = false;
 		EngineHost.AddScene(PubScene.Name, () =>
 		{
 			PubScene.Build();
