@@ -105,8 +105,8 @@ namespace DialoguerCore.Advanced
                                                     var c = 1;
                                                     do
                                                     {
-                                                        var scrap = command[c];
-                                                        if (scrap.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
+                                                        var token = command[c];
+                                                        if (token.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
                                                         {
                                                             c++;
                                                             // When "#DUR" is the last token, there is no value
@@ -125,17 +125,17 @@ namespace DialoguerCore.Advanced
                                                             }
 
                                                         }
-                                                        else if (scrap.StartsWith("#P", StringComparison.OrdinalIgnoreCase))
+                                                        else if (token.StartsWith("#P", StringComparison.OrdinalIgnoreCase))
                                                         {
                                                             character = "PROTAGONIST";
                                                         }
                                                         else if (string.IsNullOrEmpty(phaseName))
                                                         {
-                                                            phaseName = scrap;
+                                                            phaseName = token;
                                                         }
                                                         else
                                                         {
-                                                            LogUnknownCommandOrLiteral(lineNumber, scrap, file, line);
+                                                            LogUnknownCommandOrLiteral(lineNumber, token, file, line);
                                                         }
                                                         c++;
                                                     } while (c < command.Length);
@@ -208,7 +208,7 @@ namespace DialoguerCore.Advanced
                                             if (string.Equals(command[0], "##COND", StringComparison.OrdinalIgnoreCase))
                                             {
                                                 phaseName = ProcessPhaseName(command, file, lineNumber, line, phases);
-                                                var conditionString = string.Empty;
+                                                var switchVariableName = string.Empty;
                                                 var conditions = new List<Condition>();
 
                                                 line = AdvanceLine(streamReader, ref lineNumber);
@@ -298,11 +298,11 @@ namespace DialoguerCore.Advanced
                                                         if (string.Equals(conditionParts[0], "#SWITCHNUM", StringComparison.OrdinalIgnoreCase) ||
                                                             string.Equals(conditionParts[0], "#SWITCHSTRING", StringComparison.OrdinalIgnoreCase))
                                                         {
-                                                            conditionString = conditionParts[1];
+                                                            switchVariableName = conditionParts[1];
                                                             // The switched variable must match
                                                             // Constants.RegexVariable; otherwise no phase is
                                                             // added.
-                                                            if (Constants.RegexVariable.IsMatch(conditionString))
+                                                            if (Constants.RegexVariable.IsMatch(switchVariableName))
                                                             {
                                                                 if (string.Equals(conditionParts[0], "#SWITCHNUM", StringComparison.OrdinalIgnoreCase))
                                                                 {
@@ -367,7 +367,7 @@ namespace DialoguerCore.Advanced
                                                                                 Equation = DialoguerEditor.VariableEditorGetEquation.Equals,
                                                                                 IsCaseSensitive = false,
                                                                                 VariableId = -1,
-                                                                                VariableName = conditionString,
+                                                                                VariableName = switchVariableName,
                                                                                 VariableType = variableType
                                                                             };
 
@@ -444,8 +444,8 @@ namespace DialoguerCore.Advanced
                                                     var c = 1;
                                                     do
                                                     {
-                                                        var scrap = command[c];
-                                                        if (scrap.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
+                                                        var token = command[c];
+                                                        if (token.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
                                                         {
                                                             c++;
                                                             if (c < command.Length)
@@ -460,11 +460,11 @@ namespace DialoguerCore.Advanced
                                                         }
                                                         else if (string.IsNullOrEmpty(phaseName))
                                                         {
-                                                            phaseName = scrap;
+                                                            phaseName = token;
                                                         }
                                                         else
                                                         {
-                                                            LogUnknownCommandOrLiteral(lineNumber, scrap, file, line);
+                                                            LogUnknownCommandOrLiteral(lineNumber, token, file, line);
                                                         }
                                                         c++;
                                                     } while (c < command.Length);
@@ -532,8 +532,8 @@ namespace DialoguerCore.Advanced
                                                                 var c = 1;
                                                                 do
                                                                 {
-                                                                    var scrap = lineData[c];
-                                                                    if (scrap.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
+                                                                    var token = lineData[c];
+                                                                    if (token.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
                                                                     {
                                                                         c++;
                                                                         if (c < lineData.Length)
@@ -548,11 +548,11 @@ namespace DialoguerCore.Advanced
                                                                     }
                                                                     else if (string.IsNullOrEmpty(choiceName))
                                                                     {
-                                                                        choiceName = scrap;
+                                                                        choiceName = token;
                                                                     }
                                                                     else
                                                                     {
-                                                                        LogUnknownCommandOrLiteral(lineNumber, scrap, file, line);
+                                                                        LogUnknownCommandOrLiteral(lineNumber, token, file, line);
                                                                     }
                                                                     c++;
                                                                 } while (c < lineData.Length);
@@ -649,10 +649,10 @@ namespace DialoguerCore.Advanced
                                                                     }
                                                                 }
 
-                                                                var goto_phase = string.Empty;
+                                                                var gotoPhase = string.Empty;
                                                                 if (!string.IsNullOrEmpty(line) && line.StartsWith("#GOTO"))
                                                                 {
-                                                                    goto_phase = ProcessTransitionCommand("#GOTO", file, lineNumber, line);
+                                                                    gotoPhase = ProcessTransitionCommand("#GOTO", file, lineNumber, line);
                                                                     line = AdvanceLine(streamReader, ref lineNumber);
                                                                 }
 
@@ -672,7 +672,7 @@ namespace DialoguerCore.Advanced
                                                                         DialogueText = string.IsNullOrEmpty(dialogueText) ? choiceText : dialogueText,
                                                                         Condition = condition,
                                                                         TransitionId = choicesList.Count,
-                                                                        NextPhaseName = goto_phase
+                                                                        NextPhaseName = gotoPhase
                                                                     };
                                                                 choicesList.Add(newChoice);
                                                             }
@@ -696,7 +696,7 @@ namespace DialoguerCore.Advanced
                                                         break;
                                                     }
 
-                                                    var emptyList = new List<PhaseTransition>();
+                                                    var choiceTransitions = new List<PhaseTransition>();
                                                     for (var f = 1; f <= choicesList.Count; f++)
                                                     {
                                                         // Layout of a choice block: this menu phase takes id
@@ -706,10 +706,10 @@ namespace DialoguerCore.Advanced
                                                         // transitions to 5, 6 and 7. The menu itself has no
                                                         // text, no character and zero duration; the choices
                                                         // are carried in choicesList.
-                                                        emptyList.Add(new PhaseTransition { NextPhaseId = phaseId + f });
+                                                        choiceTransitions.Add(new PhaseTransition { NextPhaseId = phaseId + f });
                                                     }
 
-                                                    var textPhase = new TextPhase(string.Empty, phaseName, true, string.Empty, emptyList, 0f, choicesList);
+                                                    var textPhase = new TextPhase(string.Empty, phaseName, true, string.Empty, choiceTransitions, 0f, choicesList);
                                                     phases.Add(textPhase);
                                                     phaseId++;
 
@@ -753,8 +753,8 @@ namespace DialoguerCore.Advanced
                                                             var c = 1;
                                                             do
                                                             {
-                                                                var scrap = lineData[c];
-                                                                if (scrap.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
+                                                                var token = lineData[c];
+                                                                if (token.Equals("#DUR", StringComparison.OrdinalIgnoreCase))
                                                                 {
                                                                     c++;
                                                                     if (c < lineData.Length)
@@ -770,7 +770,7 @@ namespace DialoguerCore.Advanced
                                                                 }
                                                                 else
                                                                 {
-                                                                    LogUnknownCommandOrLiteral(lineNumber, scrap, file, line);
+                                                                    LogUnknownCommandOrLiteral(lineNumber, token, file, line);
                                                                     c++;
                                                                 }
                                                             } while (c < lineData.Length);
@@ -1109,7 +1109,7 @@ namespace DialoguerCore.Advanced
         {
             // The cache is keyed by the lower-cased name, so "Intro" and "INTRO" share one lookup
             // and resolve to the same index.
-            var tempDictionary = new Dictionary<string, int>();
+            var phaseIdsByName = new Dictionary<string, int>();
 
             foreach (var phase in phases)
             {
@@ -1129,22 +1129,22 @@ namespace DialoguerCore.Advanced
 
                                 var nextPhaseId = 0;
                                 var nextPhaseName = transition.NextPhaseName.ToLower();
-                                if (tempDictionary.ContainsKey(nextPhaseName))
+                                if (phaseIdsByName.ContainsKey(nextPhaseName))
                                 {
-                                    nextPhaseId = tempDictionary[nextPhaseName];
+                                    nextPhaseId = phaseIdsByName[nextPhaseName];
                                 }
                                 else
                                 {
                                     // Phase names are unique without regard to case
                                     // (CheckPhaseName enforces this), so the first match is the
                                     // only match.
-                                    var targetPhase = phases.FirstOrDefault(where => string.Equals(where.PhaseName, nextPhaseName, StringComparison.OrdinalIgnoreCase));
+                                    var targetPhase = phases.FirstOrDefault(candidate => string.Equals(candidate.PhaseName, nextPhaseName, StringComparison.OrdinalIgnoreCase));
                                     if (targetPhase != null)
                                     {
                                         // A phase's position in the list is its id, the same
                                         // numbering that the fall-through ids used while parsing.
                                         nextPhaseId = phases.IndexOf(targetPhase);
-                                        tempDictionary.Add(nextPhaseName, nextPhaseId);
+                                        phaseIdsByName.Add(nextPhaseName, nextPhaseId);
                                     }
                                     else
                                     {
@@ -1154,7 +1154,7 @@ namespace DialoguerCore.Advanced
                                         // The unknown name is cached with the end phase's index,
                                         // so later transitions to the same name resolve to the end
                                         // phase without a new search.
-                                        tempDictionary.Add(nextPhaseName, nextPhaseId);
+                                        phaseIdsByName.Add(nextPhaseName, nextPhaseId);
                                         transition.NextPhaseName = string.Empty;
                                     }
                                 }
