@@ -39,7 +39,6 @@ public static class DialogueHelper
 	{
 		// Draws the text in black shifted one pixel left, right, up and down, then in its own
 		// color on top; the color is restored because the style is shared.
-		GUIStyle outlineFormat = style;
 		Color normalTextColor = style.normal.textColor;
 		style.normal.textColor = Color.black;
 		position.x--;
@@ -55,7 +54,6 @@ public static class DialogueHelper
 
 		style.normal.textColor = normalTextColor;
 		GUI.Label(position, content, style);
-		style = outlineFormat;
 	}
 	
 	public static void ShowTextBubble(Vector3 textPosition, GUIContent textContent, GUIStyle textStyle)
