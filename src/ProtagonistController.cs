@@ -320,8 +320,7 @@ public class ProtagonistController : MonoBehaviour {
 	public Vector3 setTargetPosition(Vector3 clickPosition) {
 		float cameraDistance = transform.position.z - InteractionManager.ActiveCamera.transform.position.z;
 		Vector3 newTargetPosition = InteractionManager.ActiveCamera.ScreenToWorldPoint (new Vector3 (clickPosition.x, clickPosition.y, cameraDistance));
-		Vector3 result = new Vector3 (newTargetPosition.x, transform.position.y, transform.position.z);
-		return result;
+		return new Vector3 (newTargetPosition.x, transform.position.y, transform.position.z);
 	}
 
 	private void Flip () {
