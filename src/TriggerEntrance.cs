@@ -42,13 +42,13 @@ public class TriggerEntrance : MonoBehaviour
 
         // Both covers are looked up by name and are expected to exist with a SpriteRenderer and a
         // BoxCollider2D; otherwise these lines throw.
-        var cover = GameObject.Find("InteriorCoverTLCOG");
-        interiorCover = cover.GetComponent<SpriteRenderer>();
-        interiorCollider = cover.GetComponent<BoxCollider2D>();
+        var interiorCoverObject = GameObject.Find("InteriorCoverTLCOG");
+        interiorCover = interiorCoverObject.GetComponent<SpriteRenderer>();
+        interiorCollider = interiorCoverObject.GetComponent<BoxCollider2D>();
 
-        var cover2 = GameObject.Find("ExteriorCoverTLCOG");
-        exteriorCover = cover2.GetComponent<SpriteRenderer>();
-        exteriorCollider = cover2.GetComponent<BoxCollider2D>();
+        var exteriorCoverObject = GameObject.Find("ExteriorCoverTLCOG");
+        exteriorCover = exteriorCoverObject.GetComponent<SpriteRenderer>();
+        exteriorCollider = exteriorCoverObject.GetComponent<BoxCollider2D>();
     }
 
     void OnTriggerEnter2D()

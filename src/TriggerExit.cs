@@ -41,13 +41,13 @@ public class TriggerExit : MonoBehaviour
         interactionManager = InteractionManager.FindInteractionManager();
 
         // The same named covers as TriggerEntrance; a missing object throws here at start.
-        var cover = GameObject.Find("InteriorCoverTLCOG");
-        interiorCover = cover.GetComponent<SpriteRenderer>();
-        interiorCollider = cover.GetComponent<BoxCollider2D>();
+        var interiorCoverObject = GameObject.Find("InteriorCoverTLCOG");
+        interiorCover = interiorCoverObject.GetComponent<SpriteRenderer>();
+        interiorCollider = interiorCoverObject.GetComponent<BoxCollider2D>();
 
-        var cover2 = GameObject.Find("ExteriorCoverTLCOG");
-        exteriorCover = cover2.GetComponent<SpriteRenderer>();
-        exteriorCollider = cover2.GetComponent<BoxCollider2D>();
+        var exteriorCoverObject = GameObject.Find("ExteriorCoverTLCOG");
+        exteriorCover = exteriorCoverObject.GetComponent<SpriteRenderer>();
+        exteriorCollider = exteriorCoverObject.GetComponent<BoxCollider2D>();
     }
 
     void OnTriggerEnter2D()
